@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Room scene; all behaviour comes from LPSRoomView.
+/// </summary>
+public class LPSRoofScene : LPSRoomView
+{
+	public override void Start ()
+	{
+		base.Start ();
+	}
+}
