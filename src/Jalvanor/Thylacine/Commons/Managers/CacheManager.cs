@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering;
-using UnityEngine.Video;
 
 namespace Jalvanor.Thylacine.Commons.Managers
 {

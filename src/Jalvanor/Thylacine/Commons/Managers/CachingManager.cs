@@ -53,7 +53,7 @@ namespace Jalvanor.Thylacine.Commons.Managers
 		/// hashed file under temporaryCachePath.
 		/// </summary>
 		public void LoadFromCacheOrDownload( string url, int version, CachingType cachingType, Action<float> progress, Action<WWW, string> callBack ){
-			if(cachingType == CachingType.ASSET_BUNDLE){
+			if(cachingType == CachingType.ASSETBUNDLE){
 				_coroutineInstance.StartCoroutine( CoroutineLoadAssetBundleFromCacheOrDownload( url, version, progress, callBack ) );
 			}
 			else{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalvanor.Thylacine.Commons.Localization;
 using TMPro;
 
 namespace Jalvanor.Thylacine.Commons.View

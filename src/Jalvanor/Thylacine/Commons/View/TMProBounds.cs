@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using TMPro;
 
-using Jalvanor.Thylacine.Anniversary.Snapshots;
 using Jalvanor.Thylacine.Commons.Managers;
 
 namespace Jalvanor.Thylacine.Commons.View {

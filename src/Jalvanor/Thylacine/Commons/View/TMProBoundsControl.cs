@@ -3,7 +3,6 @@ using TMPro;
 
 using System.Collections.Generic;
 
-using Jalvanor.Thylacine.Anniversary.Snapshots;
 
 namespace Jalvanor.Thylacine.Commons.View {
 	/// <summary>

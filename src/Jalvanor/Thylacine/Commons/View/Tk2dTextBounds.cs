@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using Jalvanor.Thylacine.Anniversary.Snapshots;
 
 using Jalvanor.Thylacine.Commons.Managers;
 

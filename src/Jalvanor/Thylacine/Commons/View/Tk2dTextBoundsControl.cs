@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using Jalvanor.Thylacine.Anniversary.Snapshots;
 
 namespace Jalvanor.Thylacine.Commons.View {
 	/// <summary>
