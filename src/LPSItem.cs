@@ -69,6 +69,10 @@ public class LPSItem : MonoBehaviour {
         }
     }
 
+	void Start() {
+		StartShake();
+	}
+
 	/// <summary>
 	/// Starts the item shake action.
 	/// </summary>
