@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using Jalvanor.Thylacine.Commons.Managers;
+using Play;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +24,70 @@ static class TestWorld
         Directory.CreateDirectory(Application.temporaryCachePath);
         ClearStatic(typeof(LPSGameManager), "_singleton");
         ClearStatic(typeof(PlayerPrefs), "_values");
+        ClearStatic(typeof(AppManager), "_singleton");
+        ClearStatic(typeof(AudioManager), "instance");
+        typeof(AudioManager).GetField("sShuttingDown", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        ClearStatic(typeof(LanguageManager), "_singleton");
+        ClearStatic(typeof(LanguageManager), "OnChange");
+        ClearStatic(typeof(InfoSingleton), "_infoSingleton");
+        ClearStatic(typeof(EasyAnalytics), "_instance");
+        ClearStatic(typeof(EtceteraAndroidManager), "alertButtonClickedEvent");
+        EtceteraAndroid.OpenAlert = null;
+        Handheld.LastMovie = null;
+        InstControl.sSwapPanels = false;
+        iPhoneSettings.internetReachability = iPhoneNetworkReachability.NotReachable;
+    }
+
+    /// <summary>The game as the host starts it: the init scene, which moves on to the start menu.</summary>
+    public static void StartGame(int seed = 1)
+    {
+        Reset();
+        UnityEngine.Random.seed = seed;
+        Host.Start();
+    }
+
+    /// <summary>From the start menu: two players pick avatars 1 and 2, then start and wait for the map.</summary>
+    public static void StartTwoPlayerGame(int seed = 1)
+    {
+        StartGame(seed);
+        Host.Tap("PlayButton");
+        Host.Wait(0.5f);
+        Pick("Player1", "Avatar1");
+        Pick("Player2", "Avatar2");
+        Host.Tap("StartButton");
+        Host.Wait(1.6f);
+        Host.Tap("PopupButton");
+        Host.Wait(16f);
+        Assert.Equal("scene_LPS_game", Application.loadedLevelName);
+    }
+
+    public static void Pick(string slot, string avatar)
+    {
+        Assert.True(Host.Tap(slot));
+        Host.Wait(2f);
+        Assert.True(Host.Tap(avatar));
+        Host.Wait(2f);
+    }
+
+    /// <summary>Waits out the map's blinking, then taps the first lit room and waits for it.</summary>
+    public static ROOM EnterLitRoom()
+    {
+        Host.Wait(4f);
+        LPSLightsView light = UnityEngine.Object.FindObjectsOfType<LPSLightsView>().First(l => l.Active);
+        Assert.True(Host.Tap(RoomButton(light._roomType)));
+        Host.Wait(1.5f);
+        return light._roomType;
+    }
+
+    /// <summary>The map's button for a room.</summary>
+    public static string RoomButton(ROOM room)
+    {
+        return new[] { "PetShop", "DayCamp", "DaySpa", "Bedroom", "Roof" }[Array.IndexOf(Scenes.PetRooms, room)];
+    }
+
+    public static T Get<T>(string name) where T : Component
+    {
+        return GameObject.Find(name).GetComponent<T>();
     }
 
     public static void ClearStatic(Type type, string field)

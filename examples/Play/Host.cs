@@ -87,6 +87,7 @@ namespace Play
             return sb.ToString();
         }
 
+        /// <summary>Lists the object when it or something under it shows something or can be tapped.</summary>
         static void Describe(GameObject go, int depth, StringBuilder sb)
         {
             if (!go.activeInHierarchy) return;
@@ -96,12 +97,14 @@ namespace Play
             tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();
             if (text != null) what += " text=\"" + text.ShownText.Replace("\n", "\\n") + "\"";
             TMPro.TextMeshPro tmp = go.GetComponent<TMPro.TextMeshPro>();
-            if (tmp != null) what += " text=\"" + tmp.PlainText + "\"";
+            if (tmp != null) what += " text=\"" + tmp.PlainText + "\"" + Colour(tmp.color);
             if (go.renderer != null && !go.renderer.enabled) what += " (hidden)";
             tk2dUIItem item = go.GetComponent<tk2dUIItem>();
             if (item != null) what += item.enabled && (go.collider == null || go.collider.enabled) ? " [tap]" : " [off]";
-            sb.Append(' ', depth * 2).AppendLine(go.name + what);
-            foreach (Transform child in go.transform) Describe(child.gameObject, depth + 1, sb);
+            StringBuilder children = new StringBuilder();
+            foreach (Transform child in go.transform) Describe(child.gameObject, depth + 1, children);
+            if (what.Length == 0 && children.Length == 0) return;
+            sb.Append(' ', depth * 2).AppendLine(go.name + what).Append(children);
         }
 
         static string Colour(Color c)

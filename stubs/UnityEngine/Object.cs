@@ -62,7 +62,10 @@ namespace UnityEngine
                     if (!c._destroyed && type.IsInstanceOfType(c)) found.Add(c);
                 }
             }
-            return found.ToArray();
+            // The array has the asked-for element type, so callers may cast it.
+            Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
     }
 
