@@ -194,8 +194,7 @@ public class CachingControl : MonoBehaviour {
 			item.GetComponentInChildren<TMPro.TextMeshPro>().color = col;
 
 		}
-		// Looks up the first BoxCollider under this control, not under the item passed in.
-		GetComponentInChildren<BoxCollider>().enabled = active;
+		item.GetComponentInChildren<BoxCollider>().enabled = active;
 	}
 	
 	/// <summary>

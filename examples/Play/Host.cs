@@ -34,7 +34,8 @@ namespace Play
         /// </summary>
         public static bool Tap(string name)
         {
-            GameObject go = Find(name);
+            tk2dUIItem named = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.name == name);
+            GameObject go = named != null ? named.gameObject : Find(name);
             tk2dUIItem item = go == null ? null : go.GetComponent<tk2dUIItem>();
             bool shown = go == null || Camera.main == null || (Camera.main.cullingMask & (1 << go.layer)) != 0;
             bool tapped = item != null && item.enabled && (go.collider == null || go.collider.enabled) && shown;
@@ -52,7 +53,7 @@ namespace Play
         /// <summary>A finger across the middle of the screen, over a few frames.</summary>
         public static void Swipe(bool left)
         {
-            float y = Screen.height / 2f, from = Screen.width * (left ? 0.8f : 0.2f), to = Screen.width * (left ? 0.2f : 0.8f);
+            float y = Screen.height / 2f, from = Screen.width * (left ? 0.9f : 0.1f), to = Screen.width * (left ? 0.1f : 0.9f);
             const int steps = 5;
             Input.AddTouch(new Touch { position = new Vector2(from, y), phase = TouchPhase.Began });
             Engine.Step(Engine.FrameTime);

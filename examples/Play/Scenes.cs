@@ -29,6 +29,7 @@ namespace Play
             Engine.RegisterScene("scene_LPS_roof", () => Room<LPSRoofScene>(ROOM.ROOF, ITEM.CAKE, ITEM.CLOCK, ITEM.BAG, ITEM.MILKSHAKE));
             Engine.RegisterScene("scene_LPS_food_shop", FoodShop);
             Engine.RegisterScene("scene_LPS_shake", Shake);
+            InfoScenes.Register();
         }
 
         /// <summary>
@@ -43,8 +44,15 @@ namespace Play
             {
                 Set(info, font, new FontData { _fntData = Font });
             }
+            info._colBase = new Color(0.2f, 0.6f, 1f);
+            info._colAccent = new Color(1f, 0.4f, 0.7f);
+            info._colCtrlSelected = new Color(1f, 0.4f, 0.7f);
+            info._colCtrlDeSelected = new Color(0.8f, 0.8f, 0.8f);
+            info._colCtrlTextSelected = Color.white;
+            info._colCtrlTextDeSelected = Color.black;
             info._colItem = new Color(0.9f, 0.9f, 1f);
             info._colItemText = Color.black;
+            info._colDescText = Color.black;
             Add<MyExtension>("MyExtension", inits.transform);
 
             LPSInitScene scene = Add<LPSInitScene>("Init", null);
@@ -84,6 +92,7 @@ namespace Play
                 Button("FirstRunPlay", first.transform, first.gameObject, "ToGameScreen", 0, -0.3f);
                 Button("FirstRunBack", first.transform, first.gameObject, "BackClick", 0.4f, -0.3f);
             }
+            InfoScenes.Tutorial();
         }
 
         static GameObject SlotButton(string name, Transform parent, GameObject target, string method, string label, float x, float y)
