@@ -55,6 +55,34 @@ public class GameTests
     }
 
     [Fact]
+    public void FirstRunGuideOpensTheInfoScreenSwapped()
+    {
+        TestWorld.StartGame();
+        Assert.True(Host.Tap("FirstRunGuide"));
+        Host.Wait(0.2f);
+        Assert.Equal("Scene_INST", Application.loadedLevelName);
+        Assert.Same(GameObject.Find("Panel2"), TestWorld.Get<InstControl>("InstControl")._itemContainers[0]);
+    }
+
+    [Fact]
+    public void InfoFromTheMapComesBackToTheSameTurn()
+    {
+        TestWorld.StartTwoPlayerGame();
+        Host.Wait(4f);
+        bool[] active = LPSGameManager.Singleton.Rooms.Select(r => r.Active).ToArray();
+        Assert.True(Host.Tap("InfoButton"));
+        Host.Wait(0.2f);
+        Assert.Equal("Scene_INST", Application.loadedLevelName);
+        Assert.True(Host.Tap("BackButton"));
+        Host.Wait(0.2f);
+
+        Assert.Equal("scene_LPS_game", Application.loadedLevelName);
+        Assert.Equal(0, LPSGameManager.Singleton.CurrentPlayer);
+        Assert.Equal(active, LPSGameManager.Singleton.Rooms.Select(r => r.Active));
+        Assert.All(Object.FindObjectsOfType<LPSLightsView>(), l => Assert.Equal(LPSGameManager.Singleton.GetRoomByType(l._roomType).Active, l.Active));
+    }
+
+    [Fact]
     public void CharacterScreenUnlocksSlotsInOrderAndStartsAfterTheXRay()
     {
         TestWorld.StartGame();

@@ -35,6 +35,10 @@ static class TestWorld
         EtceteraAndroid.OpenAlert = null;
         Handheld.LastMovie = null;
         InstControl.sSwapPanels = false;
+        ClearStatic(typeof(CachingManager), "_singleton");
+        ClearStatic(typeof(SharedCachingManager), "_singleton");
+        SharedCachingManager.CurrentDownloads.Clear();
+        Application.platform = RuntimePlatform.LinuxPlayer;
         iPhoneSettings.internetReachability = iPhoneNetworkReachability.NotReachable;
     }
 
@@ -77,6 +81,18 @@ static class TestWorld
         Assert.True(Host.Tap(RoomButton(light._roomType)));
         Host.Wait(1.5f);
         return light._roomType;
+    }
+
+    /// <summary>Runs frames until the condition holds, giving background downloads real time.</summary>
+    public static void WaitUntil(Func<bool> condition, string what)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!condition())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out waiting for " + what);
+            Engine.Step(Engine.FrameTime);
+            System.Threading.Thread.Sleep(5);
+        }
     }
 
     /// <summary>The map's button for a room.</summary>

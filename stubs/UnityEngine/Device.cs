@@ -20,9 +20,23 @@ namespace UnityEngine
         internal static string _loadedLevelName = "";
         internal static int _loadedLevel = -1;
 
+        static string _persistentDataPath = Path.Combine(Path.GetTempPath(), "game-persistent");
+        static string _temporaryCachePath = Path.Combine(Path.GetTempPath(), "game-cache");
+
         public static string dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-persistent");
-        public static string temporaryCachePath = Path.Combine(Path.GetTempPath(), "game-cache");
+
+        /// <summary>Settable by the host or a test; the folder is made when first asked for.</summary>
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(_persistentDataPath); return _persistentDataPath; }
+            set { _persistentDataPath = value; }
+        }
+
+        public static string temporaryCachePath
+        {
+            get { Directory.CreateDirectory(_temporaryCachePath); return _temporaryCachePath; }
+            set { _temporaryCachePath = value; }
+        }
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
@@ -73,8 +87,8 @@ namespace UnityEngine
 
         public static void Save()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(_file, JsonSerializer.Serialize(Values));
+            string json = JsonSerializer.Serialize(Values);
+            File.WriteAllText(_file, json);
         }
     }
 
@@ -162,10 +176,14 @@ namespace UnityEngine
         public static bool ready = true;
     }
 
-    /// <summary>Downloads file:// and http:// urls in the background.</summary>
+    /// <summary>
+    /// Downloads file:// and http:// urls in the background. Each frame waits (a few seconds at
+    /// most) for the downloads under way, so loopback downloads land within the frame.
+    /// </summary>
     public class WWW : IDisposable
     {
         static readonly HttpClient _http = new HttpClient();
+        static readonly List<Task> _pending = new List<Task>();
         readonly Task<byte[]> _task;
         readonly bool _bundle;
 
@@ -177,6 +195,25 @@ namespace UnityEngine
             _bundle = bundle;
             if (url.StartsWith("file://")) _task = Task.Run(() => File.ReadAllBytes(url.Substring(7)));
             else _task = _http.GetByteArrayAsync(url);
+            lock (_pending) _pending.Add(_task);
+        }
+
+        internal static void Settle()
+        {
+            Task[] pending;
+            lock (_pending)
+            {
+                pending = _pending.ToArray();
+                _pending.Clear();
+            }
+            try
+            {
+                Task.WaitAll(pending, TimeSpan.FromSeconds(5));
+            }
+            catch (AggregateException)
+            {
+                // A failed download reports through its error.
+            }
         }
 
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, true); }
