@@ -137,19 +137,11 @@ public class InfoTests
             TestWorld.WaitUntil(() => Handheld.LastMovie == "file://" + downloaded, "the downloaded movie");
             Assert.Equal("movie two", File.ReadAllText(downloaded));
 
-            StringWriter log = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(log);
-            try
+            Assert.Contains("you can ignore me", TestWorld.Log(() =>
             {
                 Item("inst_btn_warning").RunAction();
                 Host.Wait(0.1f);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("you can ignore me", log.ToString());
+            }));
         }
     }
 

@@ -39,7 +39,29 @@ static class TestWorld
         ClearStatic(typeof(SharedCachingManager), "_singleton");
         SharedCachingManager.CurrentDownloads.Clear();
         Application.platform = RuntimePlatform.LinuxPlayer;
+        ClearStatic(typeof(CoroutineManagerObject), "coroutineGameObject");
+        ClearStatic(typeof(CoroutineManagerObject), "coroutineManagerInstance");
+        ClearStatic(typeof(ConnectivityManager), "singleton");
+        ClearStatic(typeof(ConnectivityManager), "OnInternetConnectionChange");
+        typeof(ConnectivityManager).GetField("connectivityObject", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new GameObject("ConnectivityManager"));
         iPhoneSettings.internetReachability = iPhoneNetworkReachability.NotReachable;
+    }
+
+    /// <summary>What the code logs while the action runs.</summary>
+    public static string Log(Action action)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
     }
 
     /// <summary>The game as the host starts it: the init scene, which moves on to the start menu.</summary>

@@ -499,7 +499,7 @@ namespace UnityEngine
 
         static bool Serialised(FieldInfo f)
         {
-            if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsDefined(typeof(CompilerGeneratedAttribute), false)) return false;
+            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(CompilerGeneratedAttribute), false)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
 
@@ -526,7 +526,7 @@ namespace UnityEngine
                 foreach (object item in (IList)value) dst.Add(Remap(item, map));
                 return dst;
             }
-            if (type.IsClass && type != typeof(string) && (type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type))
+            if (type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type))
             {
                 object copy = RuntimeHelpers.GetUninitializedObject(type);
                 foreach (FieldInfo f in type.GetFields(AnyInstance)) f.SetValue(copy, Remap(f.GetValue(value), map));
