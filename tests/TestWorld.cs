@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Jalvanor.Thylacine.Commons.Managers;
+using Jalvanor.Thylacine.Commons.View;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,13 @@ static class TestWorld
         ClearStatic(typeof(ConnectivityManager), "singleton");
         ClearStatic(typeof(ConnectivityManager), "OnInternetConnectionChange");
         typeof(ConnectivityManager).GetField("connectivityObject", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new GameObject("ConnectivityManager"));
+        ClearStatic(typeof(Keyboard), "_instance");
+        typeof(Keyboard).GetField("_keyboard", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new GameObject("Keyboard"));
+        TouchScreenKeyboard.Current = null;
+        foreach (string field in new[] { "_driver", "_touchStart", "_touchUp", "_swipeStart", "_swipe", "_swipeEnd", "_simpleTap" })
+        {
+            ClearStatic(typeof(EasyTouch), field);
+        }
         iPhoneSettings.internetReachability = iPhoneNetworkReachability.NotReachable;
     }
 
@@ -115,6 +123,29 @@ static class TestWorld
             Engine.Step(Engine.FrameTime);
             System.Threading.Thread.Sleep(5);
         }
+    }
+
+    /// <summary>A finger on the world point, for the next frame.</summary>
+    public static void Touch(Vector3 world, TouchPhase phase, Vector2 delta = default(Vector2))
+    {
+        Input.AddTouch(new Touch { position = Camera.main.WorldToScreenPoint(world), phase = phase, deltaPosition = delta, deltaTime = Engine.FrameTime });
+        Engine.Step(Engine.FrameTime);
+    }
+
+    /// <summary>A tap on the world point.</summary>
+    public static void TapAt(Vector3 world)
+    {
+        Touch(world, TouchPhase.Began);
+        Touch(world, TouchPhase.Ended);
+    }
+
+    /// <summary>A finger dragged from one world point to another over some frames.</summary>
+    public static void Drag(Vector3 from, Vector3 to, int steps = 5)
+    {
+        Touch(from, TouchPhase.Began);
+        Vector2 step = ((Vector2)Camera.main.WorldToScreenPoint(to) - (Vector2)Camera.main.WorldToScreenPoint(from)) / steps;
+        for (int i = 1; i <= steps; i++) Touch(Vector3.Lerp(from, to, (float)i / steps), TouchPhase.Moved, step);
+        Touch(to, TouchPhase.Ended, step);
     }
 
     /// <summary>The map's button for a room.</summary>

@@ -446,8 +446,17 @@ namespace UnityEngine
     /// <summary>Device stand-in: holds the text the host or a test types.</summary>
     public class TouchScreenKeyboard
     {
-        public static Rect area;
         public static TouchScreenKeyboard Current;
+
+        /// <summary>While a keyboard is open it covers the lower 40% of the screen (rows counted from the top).</summary>
+        public static Rect area
+        {
+            get
+            {
+                bool open = Current != null && Current.active && !Current.done && !Current.wasCanceled;
+                return open ? new Rect(0, Screen.height * 0.6f, Screen.width, Screen.height * 0.4f) : default(Rect);
+            }
+        }
 
         public string text;
         public bool active = true;

@@ -150,17 +150,17 @@ namespace Jalvanor.Thylacine.Commons.View
             //Process days
             if (_pickerViewMonth.SelectedItem.IntValue != 0 && _pickerViewYear.SelectedItem.IntValue != 0)
             {
-                // The day wheel must hold exactly as many items as the month has days. February
-                // 2015 gives 28, so a 31-item list loses the items for 31, 30 and 29. February
-                // 2016 gives 29, so a 28-item list gains 29.
+                // The day wheel must hold the blank item and one item for each day of the month.
+                // February 2015 gives 28, so a wheel up to 31 loses the items for 31, 30 and 29.
+                // February 2016 gives 29, so a wheel up to 28 gains 29.
                 int daysInMonth = DateTime.DaysInMonth(_pickerViewYear.SelectedItem.IntValue, _pickerViewMonth.SelectedItem.IntValue);
 
                 //Adds or destroys day items
-                if (daysInMonth > _pickerViewDay.Items.Count)
+                if (daysInMonth > _pickerViewDay.Items.Count - 1)
                 {
-                    // New items continue from the current count, so each item's value equals its
-                    // position plus one.
-                    for (int i = _pickerViewDay.Items.Count + 1; i <= daysInMonth; i++)
+                    // New items continue from the current count; after the blank item at 0, each
+                    // item's value equals its position.
+                    for (int i = _pickerViewDay.Items.Count; i <= daysInMonth; i++)
                     {
                         _pickerViewDay.Items.Add(new PickerViewItem(i.ToString(), i));
                     }
@@ -169,7 +169,7 @@ namespace Jalvanor.Thylacine.Commons.View
                 {
                     // Removing from the end backwards keeps the lower indices valid while RemoveAt
                     // shifts the list.
-                    for (int i = _pickerViewDay.Items.Count - 1; i >= daysInMonth; i--)
+                    for (int i = _pickerViewDay.Items.Count - 1; i > daysInMonth; i--)
                     {
                         // The item's scene object is destroyed before its entry is removed, so no
                         // object is left in the scene without an entry.
@@ -197,16 +197,16 @@ namespace Jalvanor.Thylacine.Commons.View
                 int daysInMonth = DateTime.DaysInMonth(_pickerViewYear.SelectedItem.IntValue, _pickerViewMonth.SelectedItem.IntValue);
 
                 //Adds or destroys day items
-                if (daysInMonth > _pickerViewDay.Items.Count)
+                if (daysInMonth > _pickerViewDay.Items.Count - 1)
                 {
-                    for (int i = _pickerViewDay.Items.Count + 1; i <= daysInMonth; i++)
+                    for (int i = _pickerViewDay.Items.Count; i <= daysInMonth; i++)
                     {
                         _pickerViewDay.Items.Add(new PickerViewItem(i.ToString(), i));
                     }
                 }
                 else
                 {
-                    for (int i = _pickerViewDay.Items.Count - 1; i >= daysInMonth; i--)
+                    for (int i = _pickerViewDay.Items.Count - 1; i > daysInMonth; i--)
                     {
                         Destroy(_pickerViewDay.Items[i].Item.gameObject);
                         _pickerViewDay.Items.RemoveAt(i);
