@@ -319,4 +319,111 @@ public class ControlTests
         Assert.Equal(string.Empty, date.Date);
         Assert.Equal(0, date.Day + date.Month + date.Year);
     }
+
+    /// <summary>A vertical list 0.6 high showing rows 0.2 high, with a buffer row past each edge.</summary>
+    static ScrollViewBase Scroll(int rows, bool disableIfTooFew = true)
+    {
+        ScrollViewBase view = null;
+        Engine.Build(() =>
+        {
+            GameObject go = Obj("Scroll", null);
+            go.AddComponent<BoxCollider>();
+            view = go.AddComponent<ScrollViewBase>();
+            Set(view, "_scrollView", new CustomRect(Vector2.zero, new Vector2(1f, 0.6f)));
+            Set(view, "_maximumSpawn", 0.1f);
+            Set(view, "_maximumLimit", 0.35f);
+            Set(view, "_minimumSpawn", -0.1f);
+            Set(view, "_minimumLimit", -0.35f);
+            view._deceleration = 4f;
+            view._disableScrollIfTooFewElements = disableIfTooFew;
+            tk2dSlicedSprite row = Add<tk2dSlicedSprite>("Row", null);
+            row.Collection = Atlas;
+            row.dimensions = new Vector2(400, 102.4f);
+            ScrollViewItemBase prototype = Engine.MakeAsset(row.gameObject).AddComponent<ScrollViewItemBase>();
+            for (int i = 0; i < rows; i++) view.AddItemData(new ScrollViewItemData(prototype));
+        });
+        Engine.Run(1.2f);
+        return view;
+    }
+
+    static float[] Rows(ScrollViewBase view)
+    {
+        return view.GetComponentsInChildren<ScrollViewItemBase>().Select(r => r.transform.position.y).OrderByDescending(y => y).ToArray();
+    }
+
+    static ScrollViewItemData DataOf(ScrollViewBase view, float y)
+    {
+        return view.GetComponentsInChildren<ScrollViewItemBase>().Single(r => Mathf.Abs(r.transform.position.y - y) < 0.05f).Data;
+    }
+
+    [Fact]
+    public void ScrollViewSpawnsRowsAsTheyScrollInPoolsThemAndSlowsDown()
+    {
+        World();
+        ScrollViewBase view = Scroll(12);
+        Assert.Equal(0.2f, Rows(view)[0], 2);
+        Assert.Equal(12, view.ItemDataCount);
+        ScrollViewItemData first = DataOf(view, 0.2f);
+
+        TestWorld.Drag(new Vector3(0, -0.2f, 0), new Vector3(0, 0.1f, 0), 3);
+        float[] released = Rows(view);
+        Engine.Run(0.2f);
+        float[] coasting = Rows(view);
+        Engine.Run(2f);
+        float[] stopped = Rows(view);
+        Engine.Run(0.5f);
+        Assert.NotEqual(released[0], coasting[0], 2);
+        Assert.Equal(stopped, Rows(view));
+        Assert.DoesNotContain(view.GetComponentsInChildren<ScrollViewItemBase>(), r => r.Data == first);
+        Assert.InRange(view.ItemViewCount, 3, 6);
+        Assert.InRange(view.GetComponentsInChildren<ScrollViewItemBase>(true).Length, view.ItemViewCount, 8);
+    }
+
+    [Fact]
+    public void ScrollViewSnapsBackAtItsStart()
+    {
+        World();
+        ScrollViewBase view = Scroll(12);
+        ScrollViewItemData first = DataOf(view, 0.2f);
+        TestWorld.Drag(new Vector3(0, 0.1f, 0), new Vector3(0, -0.2f, 0), 3);
+        Assert.True(Rows(view)[0] < 0.15f, "dragged to " + Rows(view)[0]);
+        Engine.Run(1.5f);
+        Assert.Same(first, DataOf(view, 0.2f));
+    }
+
+    [Fact]
+    public void ScrollViewWithTooFewRowsStaysOrSnapsTheFirstIn()
+    {
+        World();
+        ScrollViewBase fixedView = Scroll(2);
+        float[] before = Rows(fixedView);
+        TestWorld.Drag(new Vector3(0, 0.1f, 0), new Vector3(0, -0.2f, 0), 3);
+        Engine.Run(1.5f);
+        Assert.Equal(before, Rows(fixedView));
+
+        World();
+        ScrollViewBase snapping = Scroll(2, false);
+        TestWorld.Drag(new Vector3(0, 0.1f, 0), new Vector3(0, -0.2f, 0), 3);
+        Engine.Run(1.5f);
+        Assert.Equal(0.2f, Rows(snapping)[0], 2);
+    }
+
+    [Fact]
+    public void ScrollViewDataCanBeAddedAndRemoved()
+    {
+        World();
+        ScrollViewBase view = Scroll(3);
+        ScrollViewItemData added = new ScrollViewItemData(DataOf(view, 0.2f));
+        Assert.True(view.AddItemData(added, 0));
+        Engine.Step(Engine.FrameTime);
+        Assert.Same(added, DataOf(view, 0.2f));
+        Assert.Equal(4, view.ItemDataCount);
+        Assert.False(view.AddItemData(added, 9));
+
+        Assert.True(view.RemoveItemData(added));
+        Engine.Step(Engine.FrameTime);
+        Assert.NotSame(added, DataOf(view, 0.2f));
+        view.RemoveAllItemData();
+        Assert.Equal(0, view.ItemViewCount);
+    }
 }

@@ -16,7 +16,7 @@ public class iTween : MonoBehaviour
     bool _local, _begun;
     float _time, _delay, _elapsed;
     EaseType _ease;
-    Vector3 _from, _to;
+    Vector3 _from, _to, _movedBy;
 
     /// <summary>Keys are kept in lower case: the code writes both "easeType" and "easetype".</summary>
     public static Hashtable Hash(params object[] args)
@@ -133,7 +133,14 @@ public class iTween : MonoBehaviour
         }
         _elapsed += Time.deltaTime;
         float t = _time <= 0 ? 1f : Mathf.Clamp01(_elapsed / _time);
-        if (_kind == Kind.PunchScale) Apply(_from + _to * Punch(t));
+        if (_args.ContainsKey("by"))
+        {
+            // MoveBy moves by the increment of each frame, so other moves of the object add up.
+            Vector3 offset = (_to - _from) * Ease(t);
+            Apply(Current + offset - _movedBy);
+            _movedBy = offset;
+        }
+        else if (_kind == Kind.PunchScale) Apply(_from + _to * Punch(t));
         else if (_kind == Kind.Rotate) Apply(new Vector3(AngleLerp(_from.x, _to.x, Ease(t)), AngleLerp(_from.y, _to.y, Ease(t)), AngleLerp(_from.z, _to.z, Ease(t))));
         else Apply(Vector3.LerpUnclamped(_from, _to, Ease(t)));
         Send("onupdate", "onupdatetarget", "onupdateparams");

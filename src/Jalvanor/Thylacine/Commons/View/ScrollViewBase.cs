@@ -880,14 +880,14 @@ namespace Jalvanor.Thylacine.Commons.View
             {
                 if (this._itemViewList.Count > 0 && this._itemViewList.First() != null && this._itemViewList.First().gameObject != null)
                 {
-                    // A new front view is anchored by its top to the bottom of the current first
-                    // view, with _itemOffset as the gap. An empty list anchors it to the view's
+                    // A new front view is anchored by its bottom to the top of the current first
+                    // view, with _itemOffset as the gap. An empty list anchors it above the view's
                     // top edge instead.
-                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.UpperCenter), new Util.OtherAnchor(this._itemViewList.First().gameObject, TextAnchor.LowerCenter, new Vector2(0, this._itemOffset)));
+                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.LowerCenter), new Util.OtherAnchor(this._itemViewList.First().gameObject, TextAnchor.UpperCenter, new Vector2(0, this._itemOffset)));
                 }
                 else
                 {
-                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.UpperCenter), new Vector3(0, this._scrollView.Top, 0), this.transform);
+                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.LowerCenter), new Vector3(0, this._scrollView.Top, 0), this.transform);
                 }
 
                 // The cross-axis position is forced to the view centre, and z is set to -0.1.
@@ -971,13 +971,13 @@ namespace Jalvanor.Thylacine.Commons.View
             {
                 if (this._itemViewList.Count > 0 && this._itemViewList.Last() != null && this._itemViewList.Last().gameObject != null)
                 {
-                    // A new back view is anchored by its bottom to the top of the current last
+                    // A new back view is anchored by its top to the bottom of the current last
                     // view, offset by -_itemOffset.
-                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.LowerCenter), new Util.OtherAnchor(this._itemViewList.Last().gameObject, TextAnchor.UpperCenter, new Vector2(0, -this._itemOffset)));
+                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.UpperCenter), new Util.OtherAnchor(this._itemViewList.Last().gameObject, TextAnchor.LowerCenter, new Vector2(0, -this._itemOffset)));
                 }
                 else
                 {
-                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.LowerCenter), new Vector3(0, this._scrollView.Top, 0), this.transform);
+                    Util.GeneralUtil.AnchorTo(newElement, new Util.Anchor(TextAnchor.UpperCenter), new Vector3(0, this._scrollView.Top, 0), this.transform);
                 }
 
                 newElement.transform.localPosition = new Vector3(this._scrollView.Center.x, newElement.transform.localPosition.y, -0.1f);
