@@ -14,9 +14,9 @@ using Object = UnityEngine.Object;
 public class ControlTests
 {
     /// <summary>A fresh engine with a camera, and the language keys the controls show.</summary>
-    static void World()
+    static void World(bool restart = false)
     {
-        TestWorld.Reset();
+        TestWorld.Reset(restart);
         ResourceManager.Initialize(1, 1024);
         MainCamera("Main Camera", null);
         LanguageManager lang = LanguageManager.Singleton;
@@ -425,5 +425,340 @@ public class ControlTests
         Assert.NotSame(added, DataOf(view, 0.2f));
         view.RemoveAllItemData();
         Assert.Equal(0, view.ItemViewCount);
+    }
+
+    static SelectionGrid Grid(params string[] names)
+    {
+        SelectionGrid grid = null;
+        Engine.Build(() =>
+        {
+            tk2dSlicedSprite background = Add<tk2dSlicedSprite>("Grid", null);
+            background.Collection = Atlas;
+            background.anchor = tk2dBaseSprite.Anchor.UpperLeft;
+            background.dimensions = new Vector2(400, 0);
+            LocalizedTextMeshProButton prototype = TmpButton("Choice", background.transform, "");
+            prototype.GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(100, 60);
+            grid = background.gameObject.AddComponent<SelectionGrid>();
+            Set(grid, "_defaultSelectionGridItem", prototype.gameObject.AddComponent<SelectionGridItem>());
+            Set(grid, "_saveKey", "grid");
+            grid._names.AddRange(names);
+        });
+        Engine.Step(Engine.FrameTime);
+        return grid;
+    }
+
+    static SelectionGridItem[] Choices(SelectionGrid grid)
+    {
+        return grid.GetComponentsInChildren<SelectionGridItem>();
+    }
+
+    [Fact]
+    public void SelectionGridLaysOutItsButtonsAndKeepsTheSelection()
+    {
+        World();
+        SelectionGrid grid = Grid("a", "b", "c");
+        SelectionGridItem[] choices = Choices(grid);
+        Assert.Equal(135f, grid.GetComponent<tk2dSlicedSprite>().dimensions.y);
+        Assert.All(choices, c => Assert.Equal(192.5f, c.GetComponent<tk2dSlicedSprite>().dimensions.x));
+        Assert.Equal(101.25f * 2 / 1024, choices[0].transform.localPosition.x, 4);
+        Assert.Equal(-35f * 2 / 1024, choices[0].transform.localPosition.y, 4);
+        Assert.Equal(298.75f * 2 / 1024, choices[1].transform.localPosition.x, 4);
+        Assert.Equal(-100f * 2 / 1024, choices[2].transform.localPosition.y, 4);
+        Assert.Equal("Cherry", choices[2].GetComponentInChildren<TextMeshPro>().text);
+
+        int changed = -2;
+        grid.OnSelectedItemChange += i => changed = i;
+        choices[1].GetComponent<tk2dUIItem>().SimulateClick();
+        Assert.Equal(1, grid.SelectedItemId);
+        Assert.Equal(1, changed);
+        Assert.False(choices[1].renderer.enabled);
+        Assert.True(choices[0].renderer.enabled);
+
+        World(true);
+        SelectionGrid again = Grid("a", "b", "c");
+        Assert.Equal(1, again.SelectedItemId);
+        Assert.True(Choices(again)[1].Selected);
+    }
+
+    [Fact]
+    public void SelectionGridItemsCanBeAddedAndRemoved()
+    {
+        World();
+        SelectionGrid grid = Grid("a", "b", "c");
+        grid.AddItem("a");
+        Assert.Equal(4, Choices(grid).Length);
+        Assert.Equal(135f, grid.GetComponent<tk2dSlicedSprite>().dimensions.y);
+        Assert.True(grid.RemoveItem("b"));
+        Assert.True(grid.RemoveItem(0));
+        Assert.False(grid.RemoveItem(5));
+        Engine.Step(Engine.FrameTime);
+        Assert.Equal(new[] { "c", "a" }, grid._names);
+        Assert.Equal(70f, grid.GetComponent<tk2dSlicedSprite>().dimensions.y);
+        Assert.Equal(298.75f * 2 / 1024, Choices(grid)[1].transform.localPosition.x, 4);
+    }
+
+    static SwitchControl Switch()
+    {
+        SwitchControl control = null;
+        Engine.Build(() =>
+        {
+            GameObject go = Obj("Switch", null);
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<tk2dUIItem>();
+            control = go.AddComponent<SwitchControl>();
+            control.Background = Sprite("Background", go.transform, "blank");
+            control.Switch = Sprite("Knob", go.transform, "blank", -0.1f);
+            control.TxtOn = Tmp("On", go.transform, "msgYes").GetComponent<LocalizedTextMeshPro>();
+            control.TxtOff = Tmp("Off", go.transform, "msgNo").GetComponent<LocalizedTextMeshPro>();
+            Set(control, "_saveKey", "switch");
+        });
+        Engine.Run(0.5f);
+        return control;
+    }
+
+    [Fact]
+    public void SwitchSlidesFadesIgnoresClicksMidFadeAndKeepsItsState()
+    {
+        World();
+        SwitchControl control = Switch();
+        Assert.False(control.IsOn);
+        Assert.Equal(Color.red, control.Background.color);
+        int on = 0;
+        control.OnSwitchEnabled += () => on++;
+
+        control.GetComponent<tk2dUIItem>().SimulateClick();
+        control.GetComponent<tk2dUIItem>().SimulateClick();
+        Engine.Run(0.1f);
+        control.GetComponent<tk2dUIItem>().SimulateClick();
+        Assert.True(control.IsOn);
+        Assert.Equal(1, on);
+        Assert.NotEqual(Color.red, control.Background.color);
+        Engine.Run(0.3f);
+        Assert.Equal(Color.green, control.Background.color);
+        Assert.Equal(0.1f, control.Switch.transform.localPosition.x, 3);
+        Assert.Equal(1, PlayerPrefs.GetInt("switch"));
+
+        World(true);
+        Assert.True(Switch().IsOn);
+    }
+
+    static SlicedInputField Field(string saveKey, bool password = false)
+    {
+        SlicedInputField field = null;
+        Engine.Build(() =>
+        {
+            tk2dSlicedSprite box = Add<tk2dSlicedSprite>("Field", null, 0, -0.7f);
+            box.Collection = Atlas;
+            box.dimensions = new Vector2(300, 60);
+            box.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.12f, 0.1f);
+            box.gameObject.AddComponent<tk2dUIItem>();
+            field = box.gameObject.AddComponent<SlicedInputField>();
+            Set(field, "_textMesh", Tmp("Text", box.transform, "").GetComponent<TextMeshPro>());
+            Object.DestroyImmediate(field.transform.Find("Text").GetComponent<LocalizedTextMeshPro>());
+            field.Placeholder = Tmp("Placeholder", box.transform, "msgYes").GetComponent<LocalizedTextMeshPro>();
+            field.DefaultSprite = Sprite("Default", box.transform, "blank");
+            field.ActiveSprite = Sprite("Active", box.transform, "blank");
+            field.DisabledSprite = Sprite("Disabled", box.transform, "blank");
+            Set(field, "_maxChars", 8);
+            Set(field, "_maxVisibleChars", 5);
+            Set(field, "_saveKey", saveKey);
+            field.IsPasswordField = password;
+        });
+        Engine.Step(Engine.FrameTime);
+        return field;
+    }
+
+    [Fact]
+    public void TextFieldOpensTheKeyboardShowsTheTypedTextAndMovesTheCamera()
+    {
+        World();
+        SlicedInputField field = Field("name");
+        TextMeshPro text = field.transform.Find("Text").GetComponent<TextMeshPro>();
+        Assert.True(field.Placeholder.gameObject.activeSelf);
+        int opened = 0, closed = 0;
+        field.OnKeyboardOpened += () => opened++;
+        field.OnKeyboardClosed += () => closed++;
+
+        field.GetComponent<tk2dUIItem>().SimulateClick();
+        Assert.Equal(1, opened);
+        Assert.True(field.ActiveSprite.gameObject.activeSelf);
+        TouchScreenKeyboard.Current.text = "abcdefghijk";
+        HashSet<string> shown = new HashSet<string>();
+        for (int i = 0; i < 40; i++)
+        {
+            Engine.Step(Engine.FrameTime);
+            shown.Add(text.text);
+        }
+        Assert.Equal("abcdefgh", field.Text);
+        Assert.Equal(new[] { "defgh", "defgh|" }, shown.OrderBy(t => t));
+        Assert.False(field.Placeholder.gameObject.activeSelf);
+        Vector4 rect = field.gameObject.GetDataRect(true, false, false);
+        Assert.Equal(rect.w + 0.2f, Camera.main.transform.position.y, 3);
+
+        TouchScreenKeyboard.Current.done = true;
+        Engine.Run(0.4f);
+        Assert.Equal(1, closed);
+        Assert.Equal("defgh", text.text);
+        Assert.Equal(0f, Camera.main.transform.position.y, 3);
+        Assert.Equal("abcdefgh", PlayerPrefs.GetString("name"));
+
+        World(true);
+        Assert.Equal("abcdefgh", Field("name").Text);
+    }
+
+    [Fact]
+    public void PasswordFieldShowsStarsAndADisabledFieldIgnoresTaps()
+    {
+        World();
+        SlicedInputField field = Field("", true);
+        field.Text = "secret";
+        Assert.Equal("*****", field.transform.Find("Text").GetComponent<TextMeshPro>().text);
+
+        field.Enabled = false;
+        Assert.True(field.DisabledSprite.gameObject.activeSelf);
+        field.GetComponent<tk2dUIItem>().SimulateClick();
+        Assert.Null(TouchScreenKeyboard.Current);
+    }
+
+    [Fact]
+    public void PagingIndicatorCentresItsDotsAndTintsTheCurrentPage()
+    {
+        World();
+        PagingIndicator paging = null;
+        Engine.Build(() =>
+        {
+            paging = Add<PagingIndicator>("Paging", null);
+            paging._indicatorPrefab = Sprite("Dot", null, "blank");
+            paging._indicatorPrefab.gameObject.SetActive(false);
+        });
+        paging.Spacing = 0.05f;
+        paging.NumPages = 3;
+        paging.CurrentPage = 2;
+        Transform[] dots = Enumerable.Range(0, paging.transform.childCount).Select(paging.transform.GetChild).ToArray();
+        Assert.Equal(new[] { -0.25f, 0f, 0.25f }, dots.Select(d => (float)Math.Round(d.localPosition.x, 3)));
+        Assert.Equal(Color.white, dots[1].GetComponent<tk2dSprite>().color);
+        Assert.Equal(0.5f, dots[0].GetComponent<tk2dSprite>().color.a);
+
+        paging.NumPages = 2;
+        Engine.Step(Engine.FrameTime);
+        Assert.Equal(2, paging.transform.childCount);
+        Assert.Equal(-0.125f, paging.transform.GetChild(0).localPosition.x, 3);
+    }
+
+    [Fact]
+    public void TextMeshProBoundsFitTheTextAndLinkedLabelsShareTheSmallestSize()
+    {
+        World();
+        TMProBounds alone = null, linked = null;
+        TMProBoundsControl control = null;
+        Engine.Build(() =>
+        {
+            alone = Set(Tmp("Alone", null, "c").gameObject.AddComponent<TMProBounds>(), "desiredBounds", new Bounds(Vector3.zero, new Vector3(0.3f, 1f, 0)));
+            control = Set(Tmp("Title", null, "a").gameObject.AddComponent<TMProBoundsControl>(), "desiredBounds", new Bounds(Vector3.zero, new Vector3(1f, 0.1f, 0)));
+            linked = Set(Tmp("Subtitle", null, "b").gameObject.AddComponent<TMProBounds>(), "desiredBounds", new Bounds(Vector3.zero, new Vector3(0.3f, 1f, 0)));
+            control.LinkedTextMeshes.Add(linked);
+        });
+        Engine.Step(Engine.FrameTime);
+
+        Assert.Equal(0.3f, alone.textMesh.bounds.size.x, 4);
+        Assert.Equal(control.textMesh.fontSize, linked.textMesh.fontSize, 4);
+        Assert.Equal(0.3f, linked.textMesh.bounds.size.x, 4);
+        Assert.True(control.textMesh.bounds.size.y < 0.1f);
+        Assert.True(linked.Controlled);
+
+        control.textMesh.fontSize = 0.05f;
+        control.RescaleTextToBounds();
+        Assert.Equal(1f, control.textMesh.fontSize);
+        Assert.Equal(1f, linked.textMesh.fontSize);
+        alone.textMesh.text = "";
+        alone.textMesh.fontSize = 7f;
+        alone.RescaleTextToBounds();
+        Assert.Equal(7f, alone.textMesh.fontSize);
+    }
+
+    [Fact]
+    public void Tk2dTextBoundsFitTheTextAndLinkedLabelsShareTheSmallestScale()
+    {
+        World();
+        Tk2dTextBounds alone = null, linked = null;
+        Tk2dTextBoundsControl control = null;
+        Engine.Build(() =>
+        {
+            alone = Set(Label("Alone", null, "c").gameObject.AddComponent<Tk2dTextBounds>(), "desiredBounds", new Bounds(Vector3.zero, new Vector3(0.1f, 1f, 0)));
+            control = Set(Label("Title", null, "a").gameObject.AddComponent<Tk2dTextBoundsControl>(), "desiredBounds", new Bounds(Vector3.zero, new Vector3(2f, 0.5f, 0)));
+            linked = Set(Label("Subtitle", null, "b").gameObject.AddComponent<Tk2dTextBounds>(), "desiredBounds", new Bounds(Vector3.zero, new Vector3(0.1f, 1f, 0)));
+            control.LinkedTextMeshes.Add(linked);
+        });
+        Engine.Step(Engine.FrameTime);
+
+        Assert.Equal(0.1f, alone.renderer.bounds.size.x, 4);
+        Assert.Equal(linked.textMesh.scale, control.textMesh.scale);
+        Assert.Equal(0.1f, linked.renderer.bounds.size.x, 4);
+
+        control.textMesh.scale = Vector3.one * 1000;
+        control.RescaleTextToBounds();
+        Assert.Equal(Vector3.one, linked.textMesh.scale);
+        alone.textMesh.scale = Vector3.zero;
+        alone.RescaleTextToBounds();
+        Assert.Equal(Vector3.one, alone.textMesh.scale);
+    }
+
+    [Fact]
+    public void MarginsSlicedSpriteControlAndFullScreenBorderLayOut()
+    {
+        World();
+        GameObjectMargins margins = null;
+        SlicedSpriteControl control = null;
+        tk2dSlicedSprite parent = null, target = null;
+        FullScreenBorder border = null;
+        Engine.Build(() =>
+        {
+            parent = Add<tk2dSlicedSprite>("Panel", null);
+            parent.Collection = Atlas;
+            parent.dimensions = new Vector2(200, 100);
+            target = Add<tk2dSlicedSprite>("Target", null, 0.5f, 0.5f);
+            target.Collection = Atlas;
+            target.dimensions = new Vector2(100, 100);
+            tk2dSlicedSprite inner = Add<tk2dSlicedSprite>("Inner", parent.transform);
+            inner.Collection = Atlas;
+            control = inner.gameObject.AddComponent<SlicedSpriteControl>();
+            margins = inner.GetComponent<GameObjectMargins>();
+            margins.MarginLeft = 10.7f;
+            margins.MarginRight = 10;
+            margins.MarginTop = 4;
+            margins.MarginBottom = 6;
+            control._parentSlicedSprite = parent;
+            control._autoWidth = control._autoHeight = true;
+            control._anchorTo = target.gameObject;
+            control._anchorPoint = TextAnchor.UpperLeft;
+            control._anchorUseMargins = false;
+            Add<tk2dCameraAnchor>("UpperRight", Camera.main.transform).AnchorPoint = tk2dBaseSprite.Anchor.UpperRight;
+            border = Add<tk2dSlicedSprite>("Border", null).gameObject.AddComponent<FullScreenBorder>();
+        });
+        Engine.Step(Engine.FrameTime);
+
+        Assert.Equal(10f * 2 / 1024, margins.MarginLeft, 5);
+        Assert.Equal(20f, margins.RawMarginWidth);
+        Assert.Equal(new Vector4(10, 4, 10, 6), margins.RawMargins);
+        Assert.Equal(new Vector2(180, 90), control.GetComponent<tk2dSlicedSprite>().dimensions);
+        Vector4 rect = target.gameObject.GetDataRect(true, false, true);
+        Assert.Equal(rect.x + margins.MarginLeft, control.transform.position.x, 4);
+        Assert.Equal(rect.y - margins.MarginTop, control.transform.position.y, 4);
+        Assert.Equal(new Vector2(768, 1024), border.GetComponent<tk2dSlicedSprite>().dimensions);
+    }
+
+    [Fact]
+    public void AccordionRowShowsItsDataAndIndentsLeaves()
+    {
+        World();
+        LabelAccordionMenuItemRenderer row = Obj("Row", null).AddComponent<LabelAccordionMenuItemRenderer>();
+        Engine.Step(Engine.FrameTime);
+        tk2dTextMesh label = row.GetComponent<tk2dTextMesh>();
+        Assert.Equal("NULL", label.text);
+        row.ItemData = new AccordionMenuItemData("Settings", true);
+        Assert.Equal("Settings", label.text);
+        row.ItemData = new AccordionMenuItemData("A rather long leaf entry", false);
+        Assert.Equal("     A rather long leaf entry", label.text);
+        Assert.Equal(label.text, label.ShownText);
     }
 }

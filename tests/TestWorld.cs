@@ -16,10 +16,11 @@ static class TestWorld
 {
     public static string Folder;
 
-    public static void Reset()
+    /// <param name="sameFolders">Keeps the folders (and so the saved PlayerPrefs), as a restart of the app would.</param>
+    public static void Reset(bool sameFolders = false)
     {
         Engine.Reset();
-        Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        if (!sameFolders || Folder == null) Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = Path.Combine(Folder, "persistent");
         Application.temporaryCachePath = Path.Combine(Folder, "cache");
         Directory.CreateDirectory(Application.temporaryCachePath);

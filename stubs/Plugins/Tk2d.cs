@@ -306,6 +306,20 @@ public class tk2dCameraAnchor : MonoBehaviour
 
     public tk2dBaseSprite.Anchor AnchorPoint { get { return _anchorPoint; } set { _anchorPoint = value; } }
     public Camera AnchorCamera { get { return _anchorCamera; } set { _anchorCamera = value; } }
+
+    void Awake() { Place(); }
+    void Update() { Place(); }
+
+    /// <summary>Keeps the object on its corner or edge of the camera's view, at its own z.</summary>
+    void Place()
+    {
+        Camera cam = _anchorCamera != null ? _anchorCamera : GetComponentInParent<Camera>();
+        if (cam == null) return;
+        int a = (int)_anchorPoint;
+        float h = cam.orthographicSize, w = h * cam.aspect;
+        Vector3 corner = cam.transform.position + cam.transform.rotation * new Vector3(w * (a % 3 - 1), h * (a / 3 - 1), 0);
+        transform.position = new Vector3(corner.x, corner.y, transform.position.z);
+    }
 }
 
 public class tk2dUIScrollableArea : MonoBehaviour

@@ -350,6 +350,7 @@ namespace UnityEngine
                 if (w is WaitForSeconds) ready = Time._time + 1e-5f >= c._resumeTime;
                 else if (w is WWW) ready = ((WWW)w).isDone;
                 else if (w is Coroutine) ready = ((Coroutine)w)._done;
+                else if (w is WaitForEndOfFrame) ready = true;
                 else ready = Time._frameCount >= c._resumeFrame;
                 if (ready) Advance(c);
             }
