@@ -70,7 +70,7 @@ public class InfoSingleton : MonoBehaviour {
 	/// Clears the static reference only if it still points at this instance, so a destroyed
 	/// duplicate does not unregister the live one.
 	/// </summary>
-	private void OnDetroy() {
+	private void OnDestroy() {
 		if(_infoSingleton == this) {
 			_infoSingleton = null;
 		}
