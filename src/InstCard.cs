@@ -24,7 +24,6 @@ public class InstCard : MonoBehaviour {
 		
 		_back.color = InfoSingleton.Instance._colItem;
 		_back.transform.localScale = new Vector3(size.x, size.y, 1f);
-		collider.transform.localScale = Vector3.one;
 		((BoxCollider)collider).size = new Vector3(size.x, size.y, 0.1f);
 		
 		if (img != string.Empty) {

@@ -25,9 +25,8 @@ namespace Jalvanor.Thylacine.Commons.Managers
 
 		public bool IsDone { get; private set; }
 		public string Error { get; private set; }
-		public WWW Www { get; private set; }
 
-		public string CachePath
+		private string CachePath
 		{
 			get { return SharedCachingManager.GetHashedCachePath(_url, _version); }
 		}
@@ -53,19 +52,19 @@ namespace Jalvanor.Thylacine.Commons.Managers
 		private IEnumerator Download()
 		{
 			bool cached = File.Exists(CachePath);
-			Www = new WWW(cached ? "file://" + CachePath : _url);
-			yield return Www;
+			WWW www = new WWW(cached ? "file://" + CachePath : _url);
+			yield return www;
 
-			Error = Www.error;
+			Error = www.error;
 			if (Error == null && !cached)
 			{
 				if (_cachingType == SharedCachingType.TEXTASSET)
 				{
-					File.WriteAllText(CachePath, Www.text);
+					File.WriteAllText(CachePath, www.text);
 				}
 				else
 				{
-					File.WriteAllBytes(CachePath, Www.bytes);
+					File.WriteAllBytes(CachePath, www.bytes);
 				}
 			}
 			IsDone = true;
