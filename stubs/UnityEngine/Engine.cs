@@ -451,7 +451,7 @@ namespace UnityEngine
                 root.name = source.name + "(Clone)";
                 root.transform.position = position ?? source.transform.position;
                 root.transform.rotation = rotation ?? source.transform.rotation;
-                root.transform.localScale = source.transform.lossyScale;
+                root.transform.localScale = source.transform.localScale;
                 foreach (KeyValuePair<Object, Object> pair in map)
                 {
                     if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
@@ -475,15 +475,12 @@ namespace UnityEngine
             foreach (Component c in source._components)
             {
                 if (c is Transform || c._destroyed) continue;
-                map[c] = copy.GetComponent(c.GetType()) != null && RequiredBySomething(source, c) ? copy.GetComponent(c.GetType()) : AddComponent(copy, c.GetType());
+                // A component that a [RequireComponent] already added to the copy is reused.
+                Component added = copy._components.FirstOrDefault(a => a.GetType() == c.GetType() && !map.ContainsValue(a));
+                map[c] = added ?? AddComponent(copy, c.GetType());
             }
             foreach (Transform child in source.transform) CloneTree(child.gameObject, copy.transform, map);
             return copy;
-        }
-
-        static bool RequiredBySomething(GameObject source, Component c)
-        {
-            return source.GetComponents(c.GetType()).Length == 1;
         }
 
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
