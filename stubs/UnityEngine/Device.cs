@@ -45,7 +45,6 @@ namespace UnityEngine
 
         public static void LoadLevel(string name) { Engine.RequestLoad(name); }
         public static void LoadLevel(int index) { Engine.RequestLoad(Engine.SceneName(index)); }
-        public static void Quit() { }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
@@ -355,7 +354,6 @@ namespace UnityEngine
         }
 
         public static int touchCount { get { return _touches.Length; } }
-        public static Touch[] touches { get { return _touches; } }
         public static Touch GetTouch(int index) { return _touches[index]; }
         public static bool GetMouseButton(int button) { return button == 0 && _mouseHeld; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && _mouseDown; }

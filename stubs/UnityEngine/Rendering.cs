@@ -135,7 +135,6 @@ namespace UnityEngine
     {
         public static int width = 768;
         public static int height = 1024;
-        public static float dpi = 132;
     }
 
     public class Camera : Behaviour
@@ -144,7 +143,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public int cullingMask = -1;
-        public float depth;
         public Color backgroundColor = Color.black;
 
         public static Camera main
