@@ -80,6 +80,10 @@ public class GameTests
         Assert.Equal(0, LPSGameManager.Singleton.CurrentPlayer);
         Assert.Equal(active, LPSGameManager.Singleton.Rooms.Select(r => r.Active));
         Assert.All(Object.FindObjectsOfType<LPSLightsView>(), l => Assert.Equal(LPSGameManager.Singleton.GetRoomByType(l._roomType).Active, l.Active));
+
+        Assert.True(Host.Tap("HomeButton"));
+        Host.Wait(0.2f);
+        Assert.Equal("scene_LPS_start_menu", Application.loadedLevelName);
     }
 
     [Fact]
