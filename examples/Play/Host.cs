@@ -21,12 +21,6 @@ namespace Play
 
         public static void Wait(float seconds) { Engine.Run(seconds); }
 
-        /// <summary>The active scene object of that name, or null.</summary>
-        public static GameObject Find(string name)
-        {
-            return GameObject.Find(name);
-        }
-
         /// <summary>
         /// Clicks the object as a finger would: only when it is active, its tk2dUIItem enabled, its
         /// collider, where it has one, enabled and its layer one the camera shows. Runs a frame
@@ -35,7 +29,7 @@ namespace Play
         public static bool Tap(string name)
         {
             tk2dUIItem named = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.name == name);
-            GameObject go = named != null ? named.gameObject : Find(name);
+            GameObject go = named != null ? named.gameObject : GameObject.Find(name);
             tk2dUIItem item = go == null ? null : go.GetComponent<tk2dUIItem>();
             bool shown = go == null || Camera.main == null || (Camera.main.cullingMask & (1 << go.layer)) != 0;
             bool tapped = item != null && item.enabled && (go.collider == null || go.collider.enabled) && shown;

@@ -106,23 +106,23 @@ namespace UnityEngine
             {
                 if (b._started || !b._awoken || !b.isActiveAndEnabled || b._destroyed) continue;
                 b._started = true;
-                object r = CallByName(b, "Start", null, false);
+                object r = CallByName(b, "Start", null);
                 if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r);
             }
             foreach (MonoBehaviour b in Live())
             {
-                if (b._started && b.isActiveAndEnabled && !b._destroyed) CallByName(b, "Update", null, false);
+                if (b._started && b.isActiveAndEnabled && !b._destroyed) CallByName(b, "Update", null);
             }
             foreach (Invocation inv in _invokes.ToArray())
             {
                 if (inv.Time > Time._time + 1e-5f || !_invokes.Contains(inv)) continue;
                 _invokes.Remove(inv);
-                if (!inv.Owner._destroyed) CallByName(inv.Owner, inv.Method, null, false);
+                if (!inv.Owner._destroyed) CallByName(inv.Owner, inv.Method, null);
             }
             RunCoroutines(false);
             foreach (MonoBehaviour b in Live())
             {
-                if (b._started && b.isActiveAndEnabled && !b._destroyed) CallByName(b, "LateUpdate", null, false);
+                if (b._started && b.isActiveAndEnabled && !b._destroyed) CallByName(b, "LateUpdate", null);
             }
             CheckTriggers();
             AudioSource.Advance(deltaTime);
@@ -210,12 +210,12 @@ namespace UnityEngine
             if (!c._awoken)
             {
                 c._awoken = true;
-                CallByName(c, "Awake", null, false);
+                CallByName(c, "Awake", null);
             }
             if (c is Behaviour && ((Behaviour)c).enabled && !c._enabledCalled && !c._destroyed && c._gameObject.activeInHierarchy)
             {
                 c._enabledCalled = true;
-                CallByName(c, "OnEnable", null, false);
+                CallByName(c, "OnEnable", null);
             }
         }
 
@@ -223,7 +223,7 @@ namespace UnityEngine
         {
             if (!c._enabledCalled) return;
             c._enabledCalled = false;
-            CallByName(c, "OnDisable", null, false);
+            CallByName(c, "OnDisable", null);
         }
 
         internal static void ActivationChanged(GameObject go, bool active)
@@ -281,19 +281,18 @@ namespace UnityEngine
             if (comp._awoken && !comp._gameObject._isAsset)
             {
                 Sleep(comp);
-                CallByName(comp, "OnDestroy", null, false);
+                CallByName(comp, "OnDestroy", null);
             }
             comp._destroyed = true;
             comp._gameObject._components.Remove(comp);
         }
 
         /// <summary>Calls a method by name, any access, with or without its one argument.</summary>
-        internal static object CallByName(object target, string name, object arg, bool withArgument)
+        internal static object CallByName(object target, string name, object arg)
         {
             MethodInfo m = FindMethod(target.GetType(), name);
             if (m == null) return null;
             object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
-            if (args == null && withArgument == false && m.GetParameters().Length > 0) return null;
             try
             {
                 return m.Invoke(target, args);

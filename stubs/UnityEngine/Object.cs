@@ -169,7 +169,7 @@ namespace UnityEngine
         {
             foreach (Component c in _components.ToArray())
             {
-                if (c is MonoBehaviour && !c._destroyed) Engine.CallByName(c, methodName, value, true);
+                if (c is MonoBehaviour && !c._destroyed) Engine.CallByName(c, methodName, value);
             }
         }
 
@@ -271,7 +271,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartCoroutine((IEnumerator)Engine.CallByName(this, methodName, null, false));
+            return StartCoroutine((IEnumerator)Engine.CallByName(this, methodName, null));
         }
 
         public void StopCoroutine(IEnumerator routine)
