@@ -6,13 +6,9 @@ using UnityEngine;
 
 public class Gesture
 {
-    public int fingerIndex;
     public Vector2 position;
-    public Vector2 startPosition;
     public Vector2 deltaPosition;
     public float deltaTime;
-    public float actionTime;
-    public GameObject pickObject;
 }
 
 public class EasyTouch : MonoBehaviour
@@ -33,7 +29,6 @@ public class EasyTouch : MonoBehaviour
     public static event TouchHandler On_SimpleTap { add { Ensure(); _simpleTap += value; } remove { _simpleTap -= value; } }
 
     Vector2 _start;
-    float _startTime;
     bool _swiping;
 
     static void Ensure()
@@ -53,15 +48,12 @@ public class EasyTouch : MonoBehaviour
             position = touch.position,
             deltaPosition = touch.deltaPosition,
             deltaTime = touch.deltaTime > 0 ? touch.deltaTime : Time.deltaTime,
-            startPosition = _start,
         };
         switch (touch.phase)
         {
             case TouchPhase.Began:
                 _start = touch.position;
-                _startTime = Time.time;
                 _swiping = false;
-                g.startPosition = _start;
                 Raise(_touchStart, g);
                 break;
             case TouchPhase.Moved:
@@ -74,7 +66,6 @@ public class EasyTouch : MonoBehaviour
                 if (_swiping) Raise(_swipe, g);
                 break;
             default:
-                g.actionTime = Time.time - _startTime;
                 if (_swiping) Raise(_swipeEnd, g);
                 else Raise(_simpleTap, g);
                 Raise(_touchUp, g);

@@ -56,7 +56,6 @@ namespace SimpleJSON
 
         public int AsInt { get { int i; return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : (int)AsFloat; } }
         public float AsFloat { get { float f; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f; } }
-        public bool AsBool { get { return Value == "true" || Value == "1"; } }
 
         public static implicit operator string(JSONNode n) { return ReferenceEquals(n, null) || !n._exists ? null : n.Value; }
 
@@ -122,7 +121,6 @@ public class JSONObject
     }
 
     public float f { get { return (float)n; } }
-    public int Count { get { return list.Count; } }
 
     public JSONObject GetField(string name)
     {
@@ -131,7 +129,4 @@ public class JSONObject
     }
 
     public bool HasField(string name) { return keys.Contains(name); }
-
-    public JSONObject this[int index] { get { return list[index]; } }
-    public JSONObject this[string name] { get { return GetField(name); } }
 }

@@ -88,19 +88,10 @@ public class tk2dBaseSprite : MonoBehaviour, IShownBounds
         return true;
     }
 
-    public void SetSprite(int id) { _spriteId = id; }
-
-    public void SetSprite(tk2dSpriteCollectionData newCollection, string name)
-    {
-        collection = newCollection;
-        SetSprite(name);
-    }
-
     /// <summary>The size in units of what the sprite shows, before its scale.</summary>
     protected virtual Vector2 ShownSize { get { return CurrentSprite == null ? Vector2.zero : CurrentSprite.size; } }
 
     public Bounds GetBounds() { return LocalBounds; }
-    public Bounds GetUntrimmedBounds() { return LocalBounds; }
 
     public virtual Bounds LocalBounds
     {
@@ -252,41 +243,22 @@ public class tk2dUIItem : MonoBehaviour
 {
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName = "";
-    public string SendMessageOnDownMethodName = "";
-    public string SendMessageOnUpMethodName = "";
-    public string SendMessageOnReleaseMethodName = "";
 
-    public event Action OnDown;
     public event Action OnUp;
     public event Action OnClick;
-    public event Action OnRelease;
-    public event Action<tk2dUIItem> OnDownUIItem;
-    public event Action<tk2dUIItem> OnUpUIItem;
-    public event Action<tk2dUIItem> OnClickUIItem;
     public event Action<tk2dUIItem> OnReleaseUIItem;
-
-    public bool IsPressed { get; private set; }
 
     /// <summary>A press and release on the item; nothing while it is disabled or inactive.</summary>
     public void SimulateClick()
     {
         if (!enabled || !gameObject.activeInHierarchy) return;
-        IsPressed = true;
-        Raise(OnDown, OnDownUIItem, SendMessageOnDownMethodName);
-        IsPressed = false;
-        Raise(OnUp, OnUpUIItem, SendMessageOnUpMethodName);
-        Raise(OnClick, OnClickUIItem, SendMessageOnClickMethodName);
-        Raise(OnRelease, OnReleaseUIItem, SendMessageOnReleaseMethodName);
-    }
-
-    void Raise(Action plain, Action<tk2dUIItem> withItem, string message)
-    {
-        if (plain != null) plain();
-        if (withItem != null) withItem(this);
-        if (sendMessageTarget != null && !string.IsNullOrEmpty(message))
+        if (OnUp != null) OnUp();
+        if (OnClick != null) OnClick();
+        if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnClickMethodName))
         {
-            sendMessageTarget.SendMessage(message, this, SendMessageOptions.DontRequireReceiver);
+            sendMessageTarget.SendMessage(SendMessageOnClickMethodName, this, SendMessageOptions.DontRequireReceiver);
         }
+        if (OnReleaseUIItem != null) OnReleaseUIItem(this);
     }
 }
 
@@ -333,11 +305,9 @@ public class tk2dUIScrollableArea : MonoBehaviour
     public float Value { get { return _value; } set { _value = Mathf.Clamp01(value); } }
 }
 
+/// <summary>Sprite animation is not drawn here: Play only records that it plays.</summary>
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-    public string CurrentClip { get; private set; }
-    public bool Playing { get { return CurrentClip != null; } }
-    public void Play(string clip) { CurrentClip = clip; }
-    public void Play() { CurrentClip = CurrentClip ?? ""; }
-    public void Stop() { CurrentClip = null; }
+    public bool Playing { get; private set; }
+    public void Play() { Playing = true; }
 }

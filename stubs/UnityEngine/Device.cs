@@ -45,7 +45,6 @@ namespace UnityEngine
 
         public static void LoadLevel(string name) { Engine.RequestLoad(name); }
         public static void LoadLevel(int index) { Engine.RequestLoad(Engine.SceneName(index)); }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     public static class PlayerPrefs
@@ -249,21 +248,14 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-    }
-
     public class AudioSource : Behaviour
     {
         static readonly List<AudioSource> _playing = new List<AudioSource>();
         [SerializeField] private AudioClip m_Clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public float panLevel = 1f;
         public bool mute;
         public bool loop;
-        public bool playOnAwake;
         bool _playing_, _paused;
         float _time;
 
@@ -279,10 +271,8 @@ namespace UnityEngine
             if (_playing_ && !_playing.Contains(this)) _playing.Add(this);
         }
 
-        public void PlayOneShot(AudioClip c) { m_Clip = c; Play(); }
         public void Stop() { _playing_ = false; _paused = false; _playing.Remove(this); }
         public void Pause() { _paused = true; }
-        public void UnPause() { _paused = false; }
 
         /// <summary>What plays now: the host's show and the tests read it.</summary>
         public static AudioSource[] Playing { get { return _playing.Where(s => !s._destroyed && s.isPlaying).ToArray(); } }
@@ -309,56 +299,35 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public float deltaTime;
-        public int tapCount;
         public TouchPhase phase;
     }
-
-    public enum KeyCode { None, Escape, Space, Return }
 
     /// <summary>Touches and the mouse position that the host or a test sets for the next frame.</summary>
     public static class Input
     {
         static readonly List<Touch> _next = new List<Touch>();
         static Touch[] _touches = new Touch[0];
-        static bool _nextMouseDown, _nextMouseUp, _mouseDown, _mouseUp, _mouseHeld;
 
         public static Vector3 mousePosition;
-        public static bool multiTouchEnabled = true;
 
         /// <summary>Adds a touch for the next frame.</summary>
         public static void AddTouch(Touch touch)
         {
             _next.Add(touch);
             mousePosition = touch.position;
-            if (touch.phase == TouchPhase.Began) _nextMouseDown = true;
-            if (touch.phase == TouchPhase.Ended) _nextMouseUp = true;
         }
 
         internal static void BeginFrame()
         {
             _touches = _next.ToArray();
             _next.Clear();
-            _mouseDown = _nextMouseDown;
-            _mouseUp = _nextMouseUp;
-            if (_mouseDown) _mouseHeld = true;
-            _nextMouseDown = _nextMouseUp = false;
-        }
-
-        internal static void EndFrame()
-        {
-            if (_mouseUp) _mouseHeld = false;
         }
 
         public static int touchCount { get { return _touches.Length; } }
         public static Touch GetTouch(int index) { return _touches[index]; }
-        public static bool GetMouseButton(int button) { return button == 0 && _mouseHeld; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && _mouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && _mouseUp; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
     }
 
     public static class Debug
@@ -377,7 +346,6 @@ namespace UnityEngine
         static System.Random _random = new System.Random();
 
         public static int seed { set { _random = new System.Random(value); } }
-        public static void InitState(int s) { seed = s; }
         public static float value { get { return (float)_random.NextDouble(); } }
         public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }

@@ -42,8 +42,6 @@ namespace UnityEngine
             _scenes[name] = build;
         }
 
-        public static bool HasScene(string name) { return _scenes.ContainsKey(name); }
-
         /// <summary>Loads a scene now: the scene's objects go (not those kept), the builder runs.</summary>
         public static void LoadScene(string name)
         {
@@ -127,7 +125,6 @@ namespace UnityEngine
             CheckTriggers();
             AudioSource.Advance(deltaTime);
             RunCoroutines(true);
-            Input.EndFrame();
 
             foreach (KeyValuePair<float, Object> d in _destroys.ToArray())
             {
@@ -407,16 +404,6 @@ namespace UnityEngine
             _invokes.Add(new Invocation { Owner = owner, Method = method, Time = Time._time + delay });
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            _invokes.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Any(i => i.Owner == owner && i.Method == method);
-        }
-
         static void CheckTriggers()
         {
             List<Collider> colliders = SceneObjects().Where(g => g.activeInHierarchy)
@@ -539,8 +526,6 @@ namespace UnityEngine
         internal static int _frameCount;
         public static float time { get { return _time; } }
         public static float deltaTime { get { return _deltaTime; } }
-        public static float timeSinceLevelLoad { get { return _time; } }
-        public static float realtimeSinceStartup { get { return _time; } }
         public static int frameCount { get { return _frameCount; } }
     }
 }

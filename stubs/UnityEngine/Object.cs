@@ -29,7 +29,6 @@ namespace UnityEngine
 
         public override bool Equals(object o) { return o == null ? IsNull(this) : ReferenceEquals(this, o); }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-        public int GetInstanceID() { return GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -92,11 +91,6 @@ namespace UnityEngine
             _transform = (Transform)AddComponent(typeof(Transform));
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return _transform; } }
         public bool activeSelf { get { return _activeSelf; } }
@@ -104,9 +98,6 @@ namespace UnityEngine
         {
             get { return _activeSelf && !_destroyed && (_transform == null || _transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
         }
-
-        [Obsolete("Use activeSelf or SetActive")]
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         public void SetActive(bool value)
         {
@@ -280,12 +271,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
-        public void StopAllCoroutines() { foreach (Coroutine c in _coroutines) c._done = true; }
 
         public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -293,8 +280,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tip) { } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -19,15 +19,6 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public int renderQueue = 3000;
-        public Shader shader;
-        public Material() { }
-        public Material(Material source) { color = source.color; renderQueue = source.renderQueue; shader = source.shader; }
-        public Material(Shader shader) { this.shader = shader; }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
     public class Renderer : Component
@@ -36,7 +27,6 @@ namespace UnityEngine
         [SerializeField] private Material m_Material;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 
         public Material material
         {
@@ -45,8 +35,6 @@ namespace UnityEngine
         }
 
         public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
-        public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 
         public Bounds bounds
         {
@@ -72,7 +60,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class MeshFilter : Component { }
 
     public class Collider : Component
     {
@@ -87,12 +74,6 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
         public override Bounds bounds { get { return Renderer.WorldBox(transform, new Bounds(center, size)); } }
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic;
-        public bool useGravity;
     }
 
     public static class Physics
@@ -141,9 +122,7 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
         public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
 
         public static Camera main
         {

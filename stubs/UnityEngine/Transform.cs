@@ -51,8 +51,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
@@ -118,7 +116,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle) { _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis); }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Translate(Vector3 d) { position = position + rotation * d; }
-        public void Translate(Vector3 d, Space space) { position = position + (space == Space.Self ? rotation * d : d); }
 
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
     }
