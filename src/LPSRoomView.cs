@@ -78,7 +78,6 @@ public class LPSRoomView : MonoBehaviour {
 	/// Info Click
 	/// </summary>
 	public void InfoClick() {
-		LPSGameManager.Singleton._toInfoScreen = true;
 		AppManager.Singleton.LoadScene("Scene_INST");
 		AudioManager.Instance.PlayAudioFromResource("Sounds/OVERALL - button tap");
 	}

@@ -3,7 +3,7 @@ using Jalvanor.Thylacine.Commons.View;
 using UnityEngine;
 
 /// <summary>
-/// Main menu; each visit clears the scene history and all players.
+/// Main menu; each visit clears the scene history, all players and the turn flags.
 /// </summary>
 public class LPSStartMenu : MonoBehaviour
 {
@@ -19,6 +19,8 @@ public class LPSStartMenu : MonoBehaviour
         AppManager.Singleton.Init();
         AppManager.Singleton.ResetSceneHistory("scene_LPS_start_menu");
         LPSGameManager.Singleton.ResetPlayers(); 
+        LPSGameManager.Singleton._extraTurn = false;
+        LPSGameManager.Singleton._toInfoScreen = false;
 
         // The clip is checked for null first because nothing may be playing on first launch; the
         // name comparison strips "Sounds/" the same way the character screen does.

@@ -235,6 +235,38 @@ public class GameTests
     }
 
     [Fact]
+    public void InfoFromARoomStillPassesTheTurnBackOnTheMap()
+    {
+        TestWorld.StartTwoPlayerGame();
+        TestWorld.EnterLitRoom();
+        Assert.True(Host.Tap("InfoButton"));
+        Host.Wait(0.2f);
+        Assert.True(Host.Tap("BackButton"));
+        Host.Wait(0.2f);
+        Host.Tap(Object.FindObjectsOfType<LPSPetView>()[0].name);
+        Host.Wait(1.2f);
+        Assert.Equal("scene_LPS_game", Application.loadedLevelName);
+        Assert.Equal(1, LPSGameManager.Singleton.CurrentPlayer);
+    }
+
+    [Fact]
+    public void LeavingFromARoomAfterTheClockStartsTheNextGameWithPlayerOne()
+    {
+        TestWorld.StartTwoPlayerGame();
+        TestWorld.EnterLitRoom();
+        LPSItem clock = Object.FindObjectsOfType<LPSItem>().First(i => i._item != ITEM.MILKSHAKE);
+        clock._item = ITEM.CLOCK;
+        Host.Tap(clock.name);
+        Assert.True(Host.Tap("BackButton"));
+        Host.Answer("Yes");
+        Host.Wait(0.2f);
+        Assert.Equal("scene_LPS_start_menu", Application.loadedLevelName);
+
+        TestWorld.NewTwoPlayerGame();
+        Assert.Equal("Player 1", TestWorld.Get<tk2dTextMesh>("PlayerName").text);
+    }
+
+    [Fact]
     public void MilkshakeRouteWalksToTheFoodShopAndOnToTheShakeScene()
     {
         TestWorld.StartTwoPlayerGame();

@@ -81,10 +81,16 @@ static class TestWorld
         Host.Start();
     }
 
-    /// <summary>From the start menu: two players pick avatars 1 and 2, then start and wait for the map.</summary>
+    /// <summary>The game started, then a new two-player game from the start menu.</summary>
     public static void StartTwoPlayerGame(int seed = 1)
     {
         StartGame(seed);
+        NewTwoPlayerGame();
+    }
+
+    /// <summary>From the start menu: two players pick avatars 1 and 2, then start and wait for the map.</summary>
+    public static void NewTwoPlayerGame()
+    {
         Host.Tap("PlayButton");
         Host.Wait(0.5f);
         Pick("Player1", "Avatar1");
