@@ -209,6 +209,23 @@ public class ControlTests
     }
 
     [Fact]
+    public void LoopingPickerSelectedWithAnimationSettlesOnTheValue()
+    {
+        World();
+        PickerView picker = null;
+        Engine.Build(() => picker = Picker(null, true, Enumerable.Range(0, 9).Select(i => new PickerViewItem("item" + i, i)).ToArray()));
+        Engine.Step(Engine.FrameTime);
+        foreach (int[] move in new[] { new[] { 8, 4 }, new[] { 6, 5 } })
+        {
+            picker.SetSelectedIdImmediate(move[0]);
+            picker.SelectedItemIntValue = move[1];
+            Engine.Run(3f);
+            Assert.Equal(move[1], picker.SelectedItemIntValue);
+            Assert.Equal(move[1], picker.Items.Single(i => i.Item.TextMesh.color == picker.activeTextColor).IntValue);
+        }
+    }
+
+    [Fact]
     public void PickerClampsWithoutLoopingSortsAndSelectsByValue()
     {
         World();
@@ -318,6 +335,15 @@ public class ControlTests
         date.Clear();
         Assert.Equal(string.Empty, date.Date);
         Assert.Equal(0, date.Day + date.Month + date.Year);
+    }
+
+    [Fact]
+    public void DatePickerJustBuiltTakesADayAbove28()
+    {
+        World();
+        PickerViewContainerDate date = DatePicker();
+        date.SetDate(new DateTime(2015, 3, 31));
+        Assert.Equal("31 Mar 2015", date.Date);
     }
 
     /// <summary>A vertical list 0.6 high showing rows 0.2 high, with a buffer row past each edge.</summary>
@@ -540,6 +566,20 @@ public class ControlTests
 
         World(true);
         Assert.True(Switch().IsOn);
+    }
+
+    [Fact]
+    public void SwitchLetsGoOfItsItemWhenDestroyed()
+    {
+        World();
+        SwitchControl control = Switch();
+        string log = TestWorld.Log(() =>
+        {
+            Object.Destroy(control.gameObject);
+            Engine.Step(Engine.FrameTime);
+        });
+        Assert.True(control == null);
+        Assert.DoesNotContain("Exception", log);
     }
 
     static SlicedInputField Field(string saveKey, bool password = false)

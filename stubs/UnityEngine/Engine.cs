@@ -262,7 +262,14 @@ namespace UnityEngine
             if (go != null)
             {
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-                foreach (Component c in go._components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+                // Every component hears OnDestroy while its siblings are still there.
+                Component[] components = go._components.Where(c => !(c is Transform)).ToArray();
+                foreach (Component c in components) Unload(c);
+                foreach (Component c in components)
+                {
+                    c._destroyed = true;
+                    go._components.Remove(c);
+                }
                 if (go._transform._parent != null) go._transform._parent._children.Remove(go._transform);
                 go._transform._destroyed = true;
                 go._destroyed = true;
@@ -275,13 +282,19 @@ namespace UnityEngine
                 DestroyNow(comp.gameObject);
                 return;
             }
+            Unload(comp);
+            comp._destroyed = true;
+            comp._gameObject._components.Remove(comp);
+        }
+
+        /// <summary>OnDisable and OnDestroy, for a component that has woken.</summary>
+        static void Unload(Component comp)
+        {
             if (comp._awoken && !comp._gameObject._isAsset)
             {
                 Sleep(comp);
                 CallByName(comp, "OnDestroy", null);
             }
-            comp._destroyed = true;
-            comp._gameObject._components.Remove(comp);
         }
 
         /// <summary>Calls a method by name, any access, with or without its one argument.</summary>

@@ -443,11 +443,12 @@ namespace Jalvanor.Thylacine.Commons.View
                         {
                             _selectedItem -= 20 * Time.deltaTime;
                         }
-                        // Snapping moves 20 items per second but ends when the distance drops
-                        // below one frame's time, so the final position may be inexact; the
-                        // nearest-item snap that follows then rounds it.
-                        if (val - Time.deltaTime <= 0)
+                        // Snapping moves 20 items per second and, once the distance is within
+                        // one frame's move, lands on the target exactly and ends.
+                        if (val - 20 * Time.deltaTime <= 0)
                         {
+                            _selectedItem = _snapToItem;
+                            _isSnapping = false;
                             _snapToItem = -1;
                         }
                     }
@@ -462,8 +463,10 @@ namespace Jalvanor.Thylacine.Commons.View
                         {
                             _selectedItem -= 20 * Time.deltaTime;
                         }
-                        if (val - Time.deltaTime <= 0)
+                        if (val - 20 * Time.deltaTime <= 0)
                         {
+                            _selectedItem = _snapToItem;
+                            _isSnapping = false;
                             _snapToItem = -1;
                         }
                     }

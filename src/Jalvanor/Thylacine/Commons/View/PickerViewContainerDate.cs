@@ -119,12 +119,13 @@ namespace Jalvanor.Thylacine.Commons.View
 
         public void SetDate(DateTime dt)
         {
-            // SetDate selects each wheel by its value, not its position.
+            // SetDate selects each wheel by its value, not its position; the day comes last, once
+            // the month and year have sized the day wheel.
             Debug.Log("Setting datetime for pickerview (" + name + ") " + dt.ToString("dd-MMM-yyyy"));
 
-            _pickerViewDay.SetSelectedItemImmediateByIntValue(dt.Day);
             _pickerViewMonth.SetSelectedItemImmediateByIntValue(dt.Month);
             _pickerViewYear.SetSelectedItemImmediateByIntValue(dt.Year);
+            _pickerViewDay.SetSelectedItemImmediateByIntValue(dt.Day);
         }
 
         public void Clear()
