@@ -9,6 +9,14 @@ public class GameTests
 {
     static string[] PlayingSounds() { return AudioSource.Playing.Select(s => s.clip.name).ToArray(); }
 
+    /// <summary>Makes the room's first item other than the milkshake the given one and taps it.</summary>
+    static void TapItemAs(ITEM item)
+    {
+        LPSItem found = Object.FindObjectsOfType<LPSItem>().First(i => i._item != ITEM.MILKSHAKE);
+        found._item = item;
+        Host.Tap(found.name);
+    }
+
     [Fact]
     public void StartRegistersPetsAndRoomsAndOpensTheStartMenu()
     {
@@ -211,9 +219,7 @@ public class GameTests
     {
         TestWorld.StartTwoPlayerGame();
         ROOM type = TestWorld.EnterLitRoom();
-        LPSItem clock = Object.FindObjectsOfType<LPSItem>().First(i => i._item != ITEM.MILKSHAKE);
-        clock._item = ITEM.CLOCK;
-        Host.Tap(clock.name);
+        TapItemAs(ITEM.CLOCK);
         Host.Wait(1.6f);
         Host.Tap("PopupButton");
         Host.Wait(1.2f);
@@ -223,10 +229,8 @@ public class GameTests
         Assert.True(LPSGameManager.Singleton.GetRoomByType(type).Active);
 
         TestWorld.EnterLitRoom();
-        LPSItem bag = Object.FindObjectsOfType<LPSItem>().First(i => i._item != ITEM.MILKSHAKE);
-        bag._item = ITEM.BAG;
         ROOM bagRoom = LPSGameManager.Singleton._currentRoomType;
-        Host.Tap(bag.name);
+        TapItemAs(ITEM.BAG);
         Host.Wait(1.6f);
         Host.Tap("PopupButton");
         Host.Wait(1.2f);
@@ -254,9 +258,7 @@ public class GameTests
     {
         TestWorld.StartTwoPlayerGame();
         TestWorld.EnterLitRoom();
-        LPSItem clock = Object.FindObjectsOfType<LPSItem>().First(i => i._item != ITEM.MILKSHAKE);
-        clock._item = ITEM.CLOCK;
-        Host.Tap(clock.name);
+        TapItemAs(ITEM.CLOCK);
         Assert.True(Host.Tap("BackButton"));
         Host.Answer("Yes");
         Host.Wait(0.2f);
