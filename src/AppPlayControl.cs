@@ -354,8 +354,8 @@ public class AppPlayControl : MonoBehaviour
 		// position dots in space
 		for(int i = 0; i < _dots.Count; i++) {
 			Vector3 pos = _dots[i].transform.position;
-			// This spreads the dots from -total/2 to +total/2. With a single dot, 0/0 gives NaN.
-			pos.x += Mathf.Lerp(-totalWidth/2, totalWidth/2, (i/(_dots.Count-1f)));
+			// This spreads the dots from -total/2 to +total/2; a single dot stays in the middle.
+			pos.x += Mathf.Lerp(-totalWidth/2, totalWidth/2, _dots.Count > 1 ? i/(_dots.Count-1f) : 0.5f);
 			_dots[i].transform.position = pos;
 		}
 	}

@@ -80,6 +80,8 @@ public class AppPlayFrame {
 		_animations.Sort(delegate(AppPlayAnimation anim1, AppPlayAnimation anim2) {
 			if(anim1.Delay - anim2.Delay < 0)
 				return -1;
+			else if(anim1.Delay == anim2.Delay)
+				return 0;
 			else
 				return 1;
 		});

@@ -20,6 +20,7 @@ public class CachingControl : MonoBehaviour {
 	public TMPro.TextMeshPro[] TMaccentTextColor;
 	
 	int RemainingMovies = 0;
+	string downloadKey;
 
 	/// <summary>
 	/// Waits one frame before polling, so other components finish their own Start before the first
@@ -98,16 +99,39 @@ public class CachingControl : MonoBehaviour {
 	public void StartLoadProgress() {
 		LocalizedButton button = DownloadButton.GetComponentInChildren<LocalizedButton>();
 		if(button){
+			downloadKey = button.key;
 			button.key = "instDling";
 			button.collider.enabled = false;
 			button.StartCoroutine(DoTheDot(button));
 		}else{
 			LocalizedTextMeshProButton b = DownloadButton.GetComponentInChildren<LocalizedTextMeshProButton>();
+			downloadKey = b.Key;
 			b.Key = "instDling";
 			b.collider.enabled = false;
 			b.StartCoroutine(DoTheDot(b));
 		}
 		UpdateLoadProgress();
+	}
+	
+	/// <summary>
+	/// Undoes StartLoadProgress once every request has ended, so a download that failed can be
+	/// tried again.
+	/// </summary>
+	void StopLoadProgress() {
+		LocalizedButton button = DownloadButton.GetComponentInChildren<LocalizedButton>();
+		if(button){
+			button.StopAllCoroutines();
+			button.enabled = true;
+			button.GetComponentInChildren<LocalizedLabel>().enabled = true;
+			button.UpdateText(downloadKey);
+			button.collider.enabled = true;
+		}else{
+			LocalizedTextMeshProButton b = DownloadButton.GetComponentInChildren<LocalizedTextMeshProButton>();
+			b.StopAllCoroutines();
+			b.GetComponentInChildren<LocalizedTextMeshPro>().enabled = true;
+			b.Key = downloadKey;
+			b.collider.enabled = true;
+		}
 	}
 	
 	public void UpdateLoadProgress() {
@@ -165,13 +189,14 @@ public class CachingControl : MonoBehaviour {
 		}
 	/// <summary>
 	/// Also called per finished file, so UpdateLoadProgress dims or enables items as each download
-	/// lands.
+	/// lands; the last one gives the download button back.
 	/// </summary>
 	public void DownloadComplete(WWW www, string name) {
 		RemainingMovies--;
 
 		UpdateLoadProgress();
 		if(RemainingMovies <= 0) {
+			StopLoadProgress();
 			DetermineView();
 		}
 	}

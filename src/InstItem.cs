@@ -50,7 +50,7 @@ public class InstItem : MonoBehaviour {
 		// Wrap width is in font texels, so the world width is divided by the texel size; the icon
 		// width is subtracted first when shown.
 		_label.Label.wordWrapWidth = (int)(internalWidth / _label.Label.font.texelSize.x);
-		float height = _label.Label.GetEstimatedMeshBoundsForString(Name).size.y;
+		float height = _label.Label.GetEstimatedMeshBoundsForString(_label.Text).size.y;
 		_back.transform.localScale = new Vector3(width, height, 1);
 		return height;
 	}
@@ -93,7 +93,7 @@ public class InstItem : MonoBehaviour {
 		}
 		if(link.EndsWith(".mp4")) {
 			print("playMovie: " + link);
-			PlayMovieFromCacheOrStreamIt(link);
+			PlayMovieFromCacheOrStreamIt(Link + "www");
 		} else {
 			// Non-movie entries pass the raw key, not its localized value, as the extension method
 			// name.

@@ -115,7 +115,7 @@ public class LPSCharacterSelectScene : MonoBehaviour
             selectedButtons[3] = _playerFourIndicator;
             SelectCharacter(GetButtonForAvatar(LPSGameManager.Singleton.AvatarForPlayer(3)));
         }
-
+        _loadingCharacters = false;
     }
 
     /// <summary>

@@ -94,13 +94,13 @@ public class SlicedSpriteControl : MonoBehaviour
 				finalPosition = new Vector3(_anchorX ? dataRect.z - margins.z : transform.position.x, _anchorY ? dataRect.w + ((dataRect.y - dataRect.w)/2f) : transform.position.y, transform.position.z);
 				break;
 			case TextAnchor.LowerLeft:
-				finalPosition = new Vector3(_anchorX ? dataRect.x + margins.x : transform.position.x, _anchorY ? dataRect.w - margins.y : transform.position.y, transform.position.z);
+				finalPosition = new Vector3(_anchorX ? dataRect.x + margins.x : transform.position.x, _anchorY ? dataRect.w + margins.w : transform.position.y, transform.position.z);
 				break;
 			case TextAnchor.LowerCenter:
-				finalPosition = new Vector3(_anchorX ? dataRect.x + ((dataRect.z - dataRect.x)/2f) : transform.position.x, _anchorY ? dataRect.w - margins.y : transform.position.y, transform.position.z);
+				finalPosition = new Vector3(_anchorX ? dataRect.x + ((dataRect.z - dataRect.x)/2f) : transform.position.x, _anchorY ? dataRect.w + margins.w : transform.position.y, transform.position.z);
 				break;
 			case TextAnchor.LowerRight:
-				finalPosition = new Vector3(_anchorX ? dataRect.z - margins.z : transform.position.x, _anchorY ? dataRect.w - margins.y : transform.position.y, transform.position.z);
+				finalPosition = new Vector3(_anchorX ? dataRect.z - margins.z : transform.position.x, _anchorY ? dataRect.w + margins.w : transform.position.y, transform.position.z);
 				break;
 			// Any other anchor value leaves the position unchanged, and the offset is not applied.
 			default:

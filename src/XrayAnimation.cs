@@ -33,7 +33,7 @@ public class XrayAnimation : MonoBehaviour
         GeneralUtil.HideMask(_camera, _layerMask);
         if(flytrough)
         {
-            if (_cameraPath == null)
+            if (_cameraPath == null || _cameraPath.Length == 0)
             {
                 Debug.LogError("Provide camera path");
                 callback();

@@ -784,6 +784,10 @@ public class ControlTests
         Vector4 rect = target.gameObject.GetDataRect(true, false, true);
         Assert.Equal(rect.x + margins.MarginLeft, control.transform.position.x, 4);
         Assert.Equal(rect.y - margins.MarginTop, control.transform.position.y, 4);
+        control._anchorPoint = TextAnchor.LowerRight;
+        Engine.Step(Engine.FrameTime);
+        Assert.Equal(rect.z - margins.MarginRight, control.transform.position.x, 4);
+        Assert.Equal(rect.w + margins.MarginBottom, control.transform.position.y, 4);
         Assert.Equal(new Vector2(768, 1024), border.GetComponent<tk2dSlicedSprite>().dimensions);
     }
 

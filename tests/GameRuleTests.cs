@@ -3,7 +3,7 @@ using Play;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the game's jobs rest on: the popup's guard, re-picks, taps off, the alert.</summary>
+/// <summary>The rules the game's jobs rest on: the popup's guard, re-picks, an empty fly-through path, taps off, the alert.</summary>
 public class GameRuleTests
 {
     [Fact]
@@ -52,6 +52,17 @@ public class GameRuleTests
         Assert.False(GameObject.Find("Avatar2").collider.enabled);
         Assert.False(GameObject.Find("Avatar4").collider.enabled);
         Assert.True(Host.Tap("StartButton"));
+    }
+
+    [Fact]
+    public void FlyThroughWithAnEmptyPathStillStartsTheGame()
+    {
+        TestWorld.StartGame();
+        TestWorld.PickTwoPlayersAndStart();
+        Object.FindObjectOfType<XrayAnimation>()._cameraPath = new Transform[0];
+        Assert.True(Host.Tap("FlyThroughButton"));
+        Host.Wait(0.2f);
+        Assert.Equal("scene_LPS_game", Application.loadedLevelName);
     }
 
     [Fact]

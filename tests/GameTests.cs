@@ -123,12 +123,7 @@ public class GameTests
     public void CharacterScreenFlyThroughFollowsTheCameraPath()
     {
         TestWorld.StartGame();
-        Host.Tap("PlayButton");
-        Host.Wait(0.5f);
-        TestWorld.Pick("Player1", "Avatar1");
-        TestWorld.Pick("Player2", "Avatar2");
-        Host.Tap("StartButton");
-        Host.Wait(1.6f);
+        TestWorld.PickTwoPlayersAndStart();
         Assert.True(Host.Tap("FlyThroughButton"));
         Host.Wait(0.6f);
         Host.Wait(1.1f + 2f);

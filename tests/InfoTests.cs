@@ -2,6 +2,8 @@ using System;
 using Object = UnityEngine.Object;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Jalvanor.Thylacine.Commons.Managers;
 using Jalvanor.Thylacine.Commons.View;
@@ -59,6 +61,14 @@ public class InfoTests
             Assert.True(Host.Tap("BackButton"));
             Host.Wait(0.2f);
             Assert.Equal("scene_LPS_characterSelect", Application.loadedLevelName);
+
+            // A button's background is as tall as its shown text.
+            LanguageManager.Singleton.LoadLocale("{\"locale\":\"en_gb\",\"localisation\":{\"inst_btn_warning\":\"Show a warning that is long enough to take up more than one line\"}}");
+            AppManager.Singleton.LoadScene("Scene_INST");
+            Host.Wait(0.2f);
+            tk2dTextMesh label = Item("inst_btn_warning")._label.Label;
+            Assert.Equal(label.GetEstimatedMeshBoundsForString(label.text).size.y, Item("inst_btn_warning")._back.transform.localScale.y, 4);
+            Assert.True(Item("inst_btn_warning")._back.transform.localScale.y > Item("inst_btn_movie1")._back.transform.localScale.y);
         }
     }
 
@@ -219,11 +229,14 @@ public class InfoTests
     }
 
     [Fact]
-    public void DownloadShowsCyclingDotsAndDimsItemsUntilTheirFileLands()
+    public void DownloadShowsCyclingDotsAndDimsItemsUntilTheirFileLandsThenCanBeRetried()
     {
         using (FileServer server = OpenInfo())
         {
-            server.Files.Remove("inst02.mp4");
+            // The second movie's server takes the request and never answers.
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            LanguageManager.Singleton.LoadLocale("{\"locale\":\"en_gb\",\"localisation\":{\"instMov02www\":\"http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/inst02.mp4\"}}");
             Host.Wifi(true);
             Host.Wait(3.1f);
             Host.Tap("DownloadButton");
@@ -238,6 +251,14 @@ public class InfoTests
             Host.Wait(1f);
             Assert.NotEqual(first, label.text);
             Assert.Matches("^Downloading\\.{0,3}$", label.text);
+
+            // Once the last request fails, the button shows its own text again and takes a tap.
+            silent.Stop();
+            TestWorld.WaitUntil(() => GameObject.Find("DownloadButton").collider.enabled, "the failed download");
+            Host.Wait(1f);
+            Assert.Equal("Download movies", label.text);
+            Assert.True(Host.Tap("DownloadButton"));
+            Assert.StartsWith("Downloading", label.text);
         }
     }
 

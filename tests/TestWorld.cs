@@ -91,15 +91,21 @@ static class TestWorld
     /// <summary>From the start menu: two players pick avatars 1 and 2, then start and wait for the map.</summary>
     public static void NewTwoPlayerGame()
     {
+        PickTwoPlayersAndStart();
+        Host.Tap("PopupButton");
+        Host.Wait(16f);
+        Assert.Equal("scene_LPS_game", Application.loadedLevelName);
+    }
+
+    /// <summary>From the start menu: two players pick avatars 1 and 2, then start, which shows the popup.</summary>
+    public static void PickTwoPlayersAndStart()
+    {
         Host.Tap("PlayButton");
         Host.Wait(0.5f);
         Pick("Player1", "Avatar1");
         Pick("Player2", "Avatar2");
         Host.Tap("StartButton");
         Host.Wait(1.6f);
-        Host.Tap("PopupButton");
-        Host.Wait(16f);
-        Assert.Equal("scene_LPS_game", Application.loadedLevelName);
     }
 
     public static void Pick(string slot, string avatar)

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -48,6 +49,18 @@ public class TutorialTests
 
         Assert.True(Host.Tap("TutorialPlay"));
         Assert.Contains("appplay_1", AudioSource.Playing.Select(s => s.clip.name));
+    }
+
+    [Fact]
+    public void ATutorialOfOneSlideCentresItsOneDot()
+    {
+        TestWorld.StartGame();
+        Camera camera = Tutorial()._camera;
+        AppPlayControl one = Object.Instantiate(Object.FindObjectOfType<AppPlaySpawner>()._appPlay);
+        one._camera = camera;
+        one._textFile = new TextAsset("AppPlay", Encoding.UTF8.GetBytes("{\"images\":[],\"frames\":[{\"descr\":\"appplay_1\",\"sound\":\"\",\"images\":[],\"animations\":[]}]}"));
+        Host.Wait(0.1f);
+        Assert.Equal(one._dotParent.transform.position.x, one._dotParent.transform.Find("0").position.x, 4);
     }
 
     [Fact]

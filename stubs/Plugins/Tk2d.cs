@@ -201,11 +201,11 @@ public class tk2dTextMesh : MonoBehaviour, IShownBounds
 
     Vector2 Cell { get { return _font == null ? new Vector2(0.03f, 0.06f) : _font.texelSize; } }
 
-    /// <summary>Lines of the text, wrapped at wordWrapWidth (in units, before scale) where set.</summary>
+    /// <summary>Lines of the text, wrapped at wordWrapWidth (in font texels, a character being one texel wide) where set.</summary>
     public List<string> WrapLines(string s)
     {
         List<string> lines = new List<string>();
-        int perLine = _wordWrapWidth > 0 ? Math.Max(1, (int)(_wordWrapWidth / Cell.x)) : int.MaxValue;
+        int perLine = _wordWrapWidth > 0 ? Math.Max(1, (int)_wordWrapWidth) : int.MaxValue;
         foreach (string para in s.Split('\n'))
         {
             string line = "";

@@ -272,6 +272,8 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
 
+        public void StopAllCoroutines() { foreach (Coroutine c in _coroutines) c._done = true; }
+
         public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time); }
 
         public static void print(object message) { Debug.Log(message); }
