@@ -152,6 +152,10 @@ public class ControlTests
         Assert.False(dropDown.Open);
         Engine.Run(0.5f);
         Assert.Equal(0f, container.transform.localScale.y);
+
+        dropDown.Enabled = false;
+        TestWorld.TapAt(dropDown.transform.position);
+        Assert.False(dropDown.Open);
     }
 
     [Fact]
@@ -291,6 +295,11 @@ public class ControlTests
         Assert.False(container.IsOpen);
         container.Toggle();
         Assert.True(container.IsOpen);
+
+        // Without an open button, a touch on anything else still closes it.
+        Set(container, "_openButton", null);
+        Assert.DoesNotContain("Exception", TestWorld.Log(() => TestWorld.TapAt(new Vector3(0, 0.8f, 0))));
+        Assert.False(container.IsOpen);
     }
 
     static PickerViewContainerDate DatePicker()
@@ -347,7 +356,7 @@ public class ControlTests
     }
 
     /// <summary>A vertical list 0.6 high showing rows 0.2 high, with a buffer row past each edge.</summary>
-    static ScrollViewBase Scroll(int rows, bool disableIfTooFew = true)
+    static ScrollViewBase Scroll(int rows, bool disableIfTooFew = true, bool loop = false)
     {
         ScrollViewBase view = null;
         Engine.Build(() =>
@@ -362,6 +371,7 @@ public class ControlTests
             Set(view, "_minimumLimit", -0.35f);
             view._deceleration = 4f;
             view._disableScrollIfTooFewElements = disableIfTooFew;
+            Set(view, "_loopScrollView", loop);
             tk2dSlicedSprite row = Add<tk2dSlicedSprite>("Row", null);
             row.Collection = Atlas;
             row.dimensions = new Vector2(400, 102.4f);
@@ -451,6 +461,16 @@ public class ControlTests
         Assert.NotSame(added, DataOf(view, 0.2f));
         view.RemoveAllItemData();
         Assert.Equal(0, view.ItemViewCount);
+        Assert.DoesNotContain("Exception", TestWorld.Log(() => TestWorld.Drag(new Vector3(0, -0.2f, 0), new Vector3(0, 0.1f, 0), 3)));
+
+        // A looping list that has wrapped past its start shows the last items, then the first.
+        World();
+        view = Scroll(12, true, true);
+        TestWorld.Drag(new Vector3(0, 0.1f, 0), new Vector3(0, -0.3f, 0), 3);
+        added = new ScrollViewItemData(DataOf(view, Rows(view)[0]));
+        Assert.True(view.AddItemData(added, 1));
+        Engine.Step(Engine.FrameTime);
+        Assert.Contains(view.GetComponentsInChildren<ScrollViewItemBase>(), r => r.Data == added);
     }
 
     static SelectionGrid Grid(params string[] names)
@@ -521,6 +541,10 @@ public class ControlTests
         Assert.Equal(new[] { "c", "a" }, grid._names);
         Assert.Equal(70f, grid.GetComponent<tk2dSlicedSprite>().dimensions.y);
         Assert.Equal(298.75f * 2 / 1024, Choices(grid)[1].transform.localPosition.x, 4);
+
+        grid.RemakeButtonList();
+        Engine.Step(Engine.FrameTime);
+        Assert.Equal(new[] { "Cherry", "Apple" }, Choices(grid).Select(c => c.GetComponentInChildren<TextMeshPro>().text));
     }
 
     static SwitchControl Switch()
@@ -642,6 +666,14 @@ public class ControlTests
         Assert.Equal(0f, Camera.main.transform.position.y, 3);
         Assert.Equal("abcdefgh", PlayerPrefs.GetString("name"));
 
+        // A camera at another height is sent back there.
+        Camera.main.transform.position = new Vector3(0, 0.5f, Camera.main.transform.position.z);
+        field.GetComponent<tk2dUIItem>().SimulateClick();
+        Engine.Run(0.4f);
+        TouchScreenKeyboard.Current.done = true;
+        Engine.Run(0.4f);
+        Assert.Equal(0.5f, Camera.main.transform.position.y, 3);
+
         World(true);
         Assert.Equal("abcdefgh", Field("name").Text);
     }
@@ -658,6 +690,9 @@ public class ControlTests
         Assert.True(field.DisabledSprite.gameObject.activeSelf);
         field.GetComponent<tk2dUIItem>().SimulateClick();
         Assert.Null(TouchScreenKeyboard.Current);
+
+        // A field added at runtime has no sprites yet.
+        Assert.DoesNotContain("Exception", TestWorld.Log(() => Obj("Plain", null).AddComponent<SlicedInputField>()));
     }
 
     [Fact]
@@ -713,6 +748,8 @@ public class ControlTests
         alone.textMesh.text = "";
         alone.textMesh.fontSize = 7f;
         alone.RescaleTextToBounds();
+        Assert.Equal(7f, alone.textMesh.fontSize);
+        alone.DesiredBounds = new Bounds();
         Assert.Equal(7f, alone.textMesh.fontSize);
     }
 

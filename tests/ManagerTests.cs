@@ -136,6 +136,21 @@ public class LanguageManagerTests
         lang.DefaultLocale = "fr_FR";
         Assert.Equal("nl", lang.DefaultLocale);
         Assert.Equal(1, changes);
+
+        // The next start, with nl among the shipped locales, comes back to the choice.
+        string data = Application.dataPath;
+        try
+        {
+            Application.dataPath = Path.Combine(TestWorld.Folder, "data");
+            Directory.CreateDirectory(Path.Combine(Application.dataPath, "Resources", "Localisation"));
+            File.WriteAllText(Path.Combine(Application.dataPath, "Resources", "Localisation", "nl.json"), "{\"locale\":\"nl\",\"localisation\":{\"msgYes\":\"Ja\"}}");
+            TestWorld.Reset(true);
+            Assert.Equal("nl", LanguageManager.Singleton.DefaultLocale);
+        }
+        finally
+        {
+            Application.dataPath = data;
+        }
     }
 
     [Fact]
@@ -146,10 +161,15 @@ public class LanguageManagerTests
         try
         {
             CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            Application.platform = RuntimePlatform.Android;
             Assert.Equal("en_GB", LanguageManager.Singleton.DeviceLocale);
             Assert.Equal("en", LanguageManager.Singleton.DeviceLanguage);
             Assert.Equal("GB", LanguageManager.Singleton.DeviceCountry);
             Assert.Equal("en_gb", LanguageManager.Singleton.DefaultLocale);
+
+            // Elsewhere there is no Java locale: the current locale stands.
+            TestWorld.Reset();
+            Assert.Equal("en_gb", LanguageManager.Singleton.DeviceLocale);
         }
         finally
         {

@@ -399,6 +399,7 @@ namespace UnityEngine
 
         public T CallStatic<T>(string method)
         {
+            if (Application.platform != RuntimePlatform.Android) throw new InvalidOperationException("Java classes exist only on Android");
             if (_className == "java/util/Locale" && method == "getDefault")
             {
                 return (T)(object)new AndroidJavaObject(CultureInfo.CurrentCulture.Name.Replace('-', '_'));

@@ -183,12 +183,13 @@ namespace UnityEngine
                     if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
                 }
             }
-            // The component knows its object inside its constructor, as in the engine.
+            // The component gets its object only after its constructor: the engine refuses
+            // gameObject there.
             Component c = (Component)RuntimeHelpers.GetUninitializedObject(type);
-            c._gameObject = go;
             ConstructorInfo ctor = type.GetConstructor(AnyInstance, null, Type.EmptyTypes, null);
             go._components.Add(c);
             ctor.Invoke(c, null);
+            c._gameObject = go;
             if (_building.Count > 0)
             {
                 c._pending = true;

@@ -25,13 +25,16 @@ namespace Jalvanor.Thylacine.Commons.Managers
 	    public static LanguageManager Singleton{
 			get{
 		        // The first access loads every locale, then sets en_gb as the locale, then tries
-		        // the device locale, which replaces it only if it or its language part was loaded.
+		        // the saved choice, or the device locale when none is saved (an empty value gives
+		        // the device locale), which replaces it only if it or its language part was loaded.
+		        // The choice is read first, as setting en_gb saves over it.
 		        if (_singleton == null)
 				{	
 			        _singleton = new LanguageManager();
+					string savedLocale = PlayerPrefs.GetString( _saveString, string.Empty );
 					_singleton.ReloadLocales();
 					_singleton.DefaultLocale = _singleton._defaultLocale;
-					_singleton.DefaultLocale = _singleton.DeviceLocale;
+					_singleton.DefaultLocale = savedLocale;
 				}
 				return _singleton;
 			}
@@ -42,10 +45,13 @@ namespace Jalvanor.Thylacine.Commons.Managers
 			get{
 				string output = _defaultLocale;
 				// Uses Android's java.util.Locale, so it only runs on Android; its toString gives
-				// a form such as "en_GB".
-				AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale");
-				AndroidJavaObject localeObject = localeClass.CallStatic<AndroidJavaObject>("getDefault");
-				output = localeObject.Call<string>("toString");
+				// a form such as "en_GB". Elsewhere the current locale is returned.
+				if (Application.platform == RuntimePlatform.Android)
+				{
+					AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale");
+					AndroidJavaObject localeObject = localeClass.CallStatic<AndroidJavaObject>("getDefault");
+					output = localeObject.Call<string>("toString");
+				}
 				return output;
 			}
 		}
@@ -206,7 +212,7 @@ namespace Jalvanor.Thylacine.Commons.Managers
 				string s = value.ToLower();
 				// Calls ToLower first, so a null value throws here before the empty check.
 				if( GeneralUtil.IsNullOrEmpty( s )){
-					s = DeviceLocale;
+					s = DeviceLocale.ToLower();
 				}
 				if( !_localeDictionary.ContainsKey( s ) ){
 					// Falls back to the language part, so "en_us" becomes "en" when only "en" is
@@ -220,7 +226,7 @@ namespace Jalvanor.Thylacine.Commons.Managers
 				}
 				
 				_defaultLocale = s;
-				// The choice is saved to PlayerPrefs, but only this class writes it.
+				// The choice is saved to PlayerPrefs, and the first access to Singleton reads it back.
 				PlayerPrefs.SetString( _saveString, _defaultLocale);
 				PlayerPrefs.Save();
 				

@@ -114,8 +114,8 @@ namespace Jalvanor.Thylacine.Commons.View
                     if (TouchScreenKeyboard.area != default(Rect) && !_keyboardOpened)
                     {
                         _keyboardOpened = true;
-                        // The position is saved only when it is still zero, so a camera sitting
-                        // exactly at the origin is saved again on every opening.
+                        // The position is saved only when none is kept; OnKeyboardDone clears it
+                        // once the camera is sent back, so each opening saves where it then is.
                         if (_cameraPreviousPosition == Vector3.zero)
                         {
                             _cameraPreviousPosition = Camera.main.transform.position;
@@ -176,6 +176,7 @@ namespace Jalvanor.Thylacine.Commons.View
 
                 iTween.Stop(Camera.main.gameObject);
                 iTween.MoveTo(Camera.main.gameObject, iTween.Hash("y", _cameraPreviousPosition.y, "time", 0.3f, "easetype", iTween.EaseType.linear));
+                _cameraPreviousPosition = Vector3.zero;
                 _keyboardOpened = false;
             }
         }

@@ -7,9 +7,14 @@ namespace Jalvanor.Thylacine.Commons.View
 
         public LabelAccordionMenuItemRenderer() : base()
 		{
-            // Every renderer carries its own text mesh, which OnDataUpdate reads back.
-            base.gameObject.AddComponent<tk2dTextMesh>();
 		}
+
+        void Awake()
+        {
+            // Every renderer carries its own text mesh, which OnDataUpdate reads back. It is added
+            // here because the engine gives a component its object only after the constructor.
+            base.gameObject.AddComponent<tk2dTextMesh>();
+        }
 
         protected override void Start()
         {

@@ -64,8 +64,9 @@ namespace Jalvanor.Thylacine.Commons.View
 
         void HandleOn_SimpleTap(Gesture gesture)
         {
-            // A tap on this button toggles the list, and a tap anywhere else closes it.
-            if (Util.GeneralUtil.GetFirstPickObject(gesture.position) == gameObject)
+            // A tap on this button toggles the list while it is enabled, and any other tap closes
+            // it.
+            if (Enabled && Util.GeneralUtil.GetFirstPickObject(gesture.position) == gameObject)
             {
                 HandleOnClick();
             }
@@ -124,11 +125,11 @@ namespace Jalvanor.Thylacine.Commons.View
                 }
             }
             _buttonsContainer.transform.localScale = Vector3.one;
-            // The position is saved here so that closing can undo the forward shift applied while
-            // open.
-            _localposition = transform.localPosition;
             if (!_open)
             {
+                // The position is saved here, while closed, so that closing can undo the forward
+                // shift applied while open.
+                _localposition = transform.localPosition;
                 // Closed is shown as zero vertical scale, so the list folds into the anchor point.
                 _buttonsContainer.transform.localScale = new Vector3(1, 0, 1);
             }

@@ -64,7 +64,7 @@ namespace Jalvanor.Thylacine.Commons.View
 
                 foreach(var pickObject in pickObjects)
                 {
-                    if (pickObject == gameObject || pickObject == _openButton.gameObject)
+                    if (pickObject == gameObject || (_openButton != null && pickObject == _openButton.gameObject))
                     {
                         _startedTouchingInside = true;
                         return;

@@ -709,7 +709,8 @@ namespace Jalvanor.Thylacine.Commons.View
 
         private void HandleOn_Swipe(Gesture gesture)
         {
-            if (this._startedTouchingInside)
+            // The speed is scaled by the first or last view, so a list with no views takes none.
+            if (this._startedTouchingInside && this._itemViewList.Count > 0)
             {
                 if (this._verticalScrollView)
                 {
@@ -778,9 +779,10 @@ namespace Jalvanor.Thylacine.Commons.View
                 {
                     // A reload happens only when the changed index falls inside the shown data
                     // range or one past it. The second clause covers a looping window that has
-                    // wrapped, where _firstDataIndex is greater than _lastDataIndex.
+                    // wrapped, where _firstDataIndex is greater than _lastDataIndex: the shown
+                    // range runs from _firstDataIndex to the end, then from 0 to _lastDataIndex.
                     if ((index >= this._firstDataIndex && index <= this._lastDataIndex + 1) ||
-                        (this._firstDataIndex > this._lastDataIndex && index >= this._firstDataIndex && index <= this._lastDataIndex + 1 + this._itemDataList.Count))
+                        (this._firstDataIndex > this._lastDataIndex && (index >= this._firstDataIndex || index <= this._lastDataIndex + 1)))
                     {
                         this.ReloadCurrentData();
                     }
@@ -806,7 +808,7 @@ namespace Jalvanor.Thylacine.Commons.View
                     // The same visibility test as in AddItemData is applied after removal, so
                     // views are rebuilt only when a shown item could have moved.
                     if ((index >= this._firstDataIndex && index <= this._lastDataIndex + 1) || 
-                        (this._firstDataIndex > this._lastDataIndex && index >= this._firstDataIndex && index <= this._lastDataIndex + 1 + this._itemDataList.Count))
+                        (this._firstDataIndex > this._lastDataIndex && (index >= this._firstDataIndex || index <= this._lastDataIndex + 1)))
                     {
                         this.ReloadCurrentData();
                     }

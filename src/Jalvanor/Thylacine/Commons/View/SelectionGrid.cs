@@ -59,12 +59,10 @@ namespace Jalvanor.Thylacine.Commons.View
 
 
 		/// <summary>
-		/// Rebuilds from the names list, which is cleared first, so this leaves the grid empty
-		/// unless names are added before the rebuild.
+		/// Destroys every button, then builds them again from the names list.
 		/// </summary>
 		public void RemakeButtonList()
 		{
-			_names.Clear();
 			for (int i = 0; i < _buttons.Count; ++i)
 			{
 				Destroy(_buttons[i].gameObject);

@@ -58,7 +58,10 @@ namespace Jalvanor.Thylacine.Commons.View
 		// Use this for initialization
 		private void Awake()
 		{
-			_defaultSprite.gameObject.SetActive(true);
+			if (_defaultSprite != null)
+			{
+				_defaultSprite.gameObject.SetActive(true);
+			}
 		}
 
 		private void Start()

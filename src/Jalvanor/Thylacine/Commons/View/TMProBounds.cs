@@ -87,9 +87,10 @@ namespace Jalvanor.Thylacine.Commons.View {
 			if(Controlled){
 				return;
 			}
-			// An infinite result (e.g. zero-size text bounds) or one outside 0.1..999 keeps the
-			// current font size.
-			if( scale == float.PositiveInfinity || 
+			// An infinite or undefined result (e.g. zero-size text bounds, or zero-size text in a
+			// zero-size box) or one outside 0.1..999 keeps the current font size.
+			if( float.IsNaN(scale) ||
+				scale == float.PositiveInfinity || 
 				scale == float.NegativeInfinity || 
 				scale < 0.1f ||
 				scale > 999){
