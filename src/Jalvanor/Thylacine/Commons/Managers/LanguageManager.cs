@@ -26,8 +26,8 @@ namespace Jalvanor.Thylacine.Commons.Managers
 			get{
 		        // The first access loads every locale, then sets en_gb as the locale, then tries
 		        // the saved choice, or the device locale when none is saved (an empty value gives
-		        // the device locale), which replaces it only if it or its language part was loaded.
-		        // The choice is read first, as setting en_gb saves over it.
+		        // it), which replaces it only if it or its language part was loaded. The choice is
+		        // read before setting en_gb saves over it.
 		        if (_singleton == null)
 				{	
 			        _singleton = new LanguageManager();
