@@ -751,6 +751,9 @@ public class ControlTests
         Assert.Equal(7f, alone.textMesh.fontSize);
         alone.DesiredBounds = new Bounds();
         Assert.Equal(7f, alone.textMesh.fontSize);
+        control.textMesh.text = "";
+        control.DesiredBounds = new Bounds();
+        Assert.Equal(1f, linked.textMesh.fontSize);
     }
 
     [Fact]

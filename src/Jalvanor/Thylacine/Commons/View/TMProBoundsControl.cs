@@ -27,6 +27,10 @@ namespace Jalvanor.Thylacine.Commons.View {
 			// With no linked labels, this label's font size is left unchanged.
 			if(LinkedTextMeshes.Count > 0){
 				float linkedScale = GetLinkedTextScale();
+				// An undefined scale, such as an empty label in a zero-size box, leaves the sizes.
+				if(float.IsNaN(linkedScale)){
+					return;
+				}
 
 				textMesh.fontSize = linkedScale;
 				foreach(TMProBounds tkTextMesh in LinkedTextMeshes){
