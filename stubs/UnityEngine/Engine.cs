@@ -185,11 +185,9 @@ namespace UnityEngine
             }
             // The component gets its object only after its constructor: the engine refuses
             // gameObject there.
-            Component c = (Component)RuntimeHelpers.GetUninitializedObject(type);
-            ConstructorInfo ctor = type.GetConstructor(AnyInstance, null, Type.EmptyTypes, null);
-            go._components.Add(c);
-            ctor.Invoke(c, null);
+            Component c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = go;
+            go._components.Add(c);
             if (_building.Count > 0)
             {
                 c._pending = true;
