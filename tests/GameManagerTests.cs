@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The game's rules that need no scene: LPSGameManager with pets and rooms.</summary>
-public class GameRulesTests
+public class GameManagerTests
 {
     static readonly PET[] AllPets = (PET[])Enum.GetValues(typeof(PET));
     static readonly ROOM[] PetRooms = { ROOM.PET_SHOP, ROOM.DAY_CAMP, ROOM.DAY_SPA, ROOM.BEDROOM, ROOM.ROOF };
